@@ -73,7 +73,7 @@ public class CrossPromotionPopup : MonoBehaviour {
         }
         fingerDown = true;
         Application.OpenURL(url);
-        GameServices.TrackEvent("Cross Promotion", url);
+        GameServices.TrackEvent("Cross Promotion", url, null);
         HidePopup();
     }
 

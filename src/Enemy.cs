@@ -106,6 +106,15 @@ public class Enemy : Tile
 
         }
     }
+    /// <summary>
+    /// True when the node under this waiting target has turned solid, as a ghost wall closing on it.
+    /// </summary>
+    public bool BlockedCollisionCheck()
+    {
+        int tx = 0, ty = 0;
+        TileAtVector3(transform.localPosition, ref tx, ref ty);
+        return map.nodes[tx, ty].blocked != Dir.NONE;
+    }
     public void Main()
     {
         switch (state)
@@ -1148,9 +1157,10 @@ public class Enemy : Tile
         }
         if (extraGfx != null)
         {
+            // Plain path dots go back to the sprite pool; the animated charge bubble is destroyed.
             foreach(Gfx gfx in extraGfx)
             {
-                Tile.gc.DestroySpriteObj(gfx.renderer, gfx.animator != null);
+                Tile.gc.DestroySpriteObj(gfx.renderer, gfx.animator == null);
             }
         }
         Destroy(gameObject);

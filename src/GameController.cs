@@ -130,7 +130,7 @@ public class GameController : MonoBehaviour {
   /// <summary>
   /// Rebuilds the level from selectedLevel: old anchors are destroyed and recreated, so every
   /// sprite and prefab parented under them goes with them. Pooled sprites under poolAnchor are
-  /// destroyed too, while the static spritePool still holds their renderers.
+  /// destroyed too, so the static spritePool is emptied with them.
   /// </summary>
   public void NewGame() {
 
@@ -138,6 +138,7 @@ public class GameController : MonoBehaviour {
     AdsManager.instance.LoadAd();
     Destroy(fxAnchor);
     Destroy(poolAnchor);
+    spritePool.Clear();
     Destroy(anchor);
     Destroy(backAnchor);
 
@@ -191,6 +192,8 @@ public class GameController : MonoBehaviour {
 
 
   void Update() {
+
+    UpdateMouseHide();
 
     // R restarts even while paused, and is checked ahead of the FrameSkip and halt branches, so
     // the R test inside the halt branch is never reached.
@@ -312,6 +315,7 @@ public class GameController : MonoBehaviour {
 
             // fake turn
             else if (player.state == TravelTile.State.LIVE) {
+              map.SetChargeEntities(true);
               player.CheckInput();
               if (player.assignDir != Tile.Dir.NULL) {
                 InitTurn();

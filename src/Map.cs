@@ -620,7 +620,7 @@ public class Map {
 		// After the walls flip, waiting targeted enemies that now overlap a wall are checked and
 		// have debris cleared.
 		foreach (Enemy e in enemies) {
-			if (e.target && e.active && e.state == Enemy.State.READY) {
+			if (e.target && e.active && e.state == Enemy.State.IDLE) {
 				if (e.BlockedCollisionCheck()) {
 					e.SetDebris(false);
 				}

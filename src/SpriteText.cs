@@ -218,11 +218,11 @@ public class SpriteText: MonoBehaviour
 		// returns pooled objects to the pool, not including overflowed pool objects
 		if(lines != null){
 			foreach (List<SpriteRenderer> line in lines) {
-				foreach (SpriteRenderer spr in line) {
-					if(spr != null){
-						spr.enabled = false;
-						spr.transform.parent = spritePoolAnchor.transform;
-						spritePool.Push(spr);
+				foreach (SpriteRenderer pooled in line) {
+					if(pooled != null){
+						pooled.enabled = false;
+						pooled.transform.parent = spritePoolAnchor.transform;
+						spritePool.Push(pooled);
 					}
 				}
 			}

@@ -1,0 +1,87 @@
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+
+/// <summary>
+/// A fresh run of the game for one test: its own PlayerPrefs file, the platform asked for, the
+/// engine and the game's static state as a new process has them, and the start's scenes
+/// registered. Drives it as the start does: frames, keys, clicks by name.
+/// </summary>
+public sealed class GameFixture : IDisposable {
+
+	public readonly string prefsPath;
+
+	public GameFixture(string platform = "LinuxPlayer") {
+		prefsPath = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".txt");
+		Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", prefsPath);
+		Environment.SetEnvironmentVariable("UNITY_PLATFORM", platform);
+		EngineHost.Reset();
+		ResetStatics();
+		Scenes.Register();
+	}
+
+	static void ResetStatics() {
+		InitGame.initialized = false;
+		InitGame.loadedAds = false;
+		typeof(SoundManager).GetField("initialised", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+		AdsManager.instance = null;
+		CrossPromotion.instance = null;
+		CrossPromotionPopup.visible = false;
+		TransitionCanvas.current = null;
+		TransitionCanvas.next = null;
+		PopUp.activePopUp = null;
+		FrameSkip.yes = false;
+		GameController.spritePool.Clear();
+		GameController.selectedLevel = null;
+		GameController.selectedLevelColumn = 0;
+		GameUI.firstPlay = true;
+		SettingsUI.backButtonScene = null;
+	}
+
+	public string Scene { get { return Application.loadedLevelName; } }
+
+	public void Load(string scene) {
+		Application.LoadLevel(scene);
+	}
+
+	public void Step(int frames = 1) {
+		for (int i = 0; i < frames; i++) {
+			EngineHost.Frame();
+		}
+	}
+
+	/// <summary>
+	/// Steps until that scene is loaded, at most maxFrames; true if it was.
+	/// </summary>
+	public bool StepUntilScene(string scene, int maxFrames) {
+		for (int i = 0; i < maxFrames && Scene != scene; i++) {
+			EngineHost.Frame();
+		}
+		return Scene == scene;
+	}
+
+	/// <summary>
+	/// The key is down in the frame this runs.
+	/// </summary>
+	public void Press(KeyCode key) {
+		EngineHost.PressKey(key);
+		Step();
+	}
+
+	/// <summary>
+	/// Taps the button on the object of that name, then runs a frame; false if nothing was tapped.
+	/// </summary>
+	public bool Click(string name) {
+		bool clicked = EngineHost.Click(name);
+		Step();
+		return clicked;
+	}
+
+	public void Dispose() {
+		EngineHost.Reset();
+		Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", null);
+		Environment.SetEnvironmentVariable("UNITY_PLATFORM", null);
+		File.Delete(prefsPath);
+	}
+}
