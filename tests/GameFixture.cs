@@ -17,6 +17,7 @@ public sealed class GameFixture : IDisposable {
 		Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", prefsPath);
 		Environment.SetEnvironmentVariable("UNITY_PLATFORM", platform);
 		EngineHost.Reset();
+		AndroidHostMain.Reset();
 		ResetStatics();
 		Scenes.Register();
 	}
@@ -76,6 +77,32 @@ public sealed class GameFixture : IDisposable {
 		bool clicked = EngineHost.Click(name);
 		Step();
 		return clicked;
+	}
+
+	/// <summary>
+	/// A drag across the screen as the start's swipe command makes it: press at the centre, drag
+	/// over SWIPE_FRAMES frames, release.
+	/// </summary>
+	public void Swipe(Vector3 dir) {
+		for (int i = 0; i <= Program.SWIPE_FRAMES; i++) {
+			EngineHost.SetMouse(true, Program.CENTRE + dir * (Program.SWIPE_LENGTH * i / Program.SWIPE_FRAMES));
+			Step();
+		}
+		EngineHost.SetMouse(false, Program.CENTRE + dir * Program.SWIPE_LENGTH);
+		Step();
+	}
+
+	/// <summary>
+	/// Opens a level of the path in Main, as its level button does, with Intro's objects kept for
+	/// the run beside it.
+	/// </summary>
+	public void PlayLevel(string name) {
+		Load("Intro");
+		Step();
+		GameController.selectedLevel = LevelSelectUI.LEVEL_LOOKUP[name];
+		GameController.selectedLevelColumn = Array.IndexOf(LevelSelectUI.LEVELS_PATH, name);
+		Load("Main");
+		Step();
 	}
 
 	public void Dispose() {

@@ -1,0 +1,213 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The ends of a level: Win, Fail (with skip), Congrats, and the level path rules behind them.
+/// </summary>
+public class EndScreenTests {
+
+	static void WinFirstLevel(GameFixture game) {
+		game.PlayLevel("level-first");
+		game.Press(KeyCode.RightArrow);
+		Assert.True(game.StepUntilScene("Win", 200));
+		Settle(game);
+	}
+
+	/// <summary>
+	/// level-flame's first move right flies into the flame.
+	/// </summary>
+	static void DieOnTheFlame(GameFixture game) {
+		game.PlayLevel("level-flame");
+		game.Press(KeyCode.RightArrow);
+		Assert.True(game.StepUntilScene("Fail", 200));
+		Settle(game);
+	}
+
+	static void Settle(GameFixture game) {
+		for (int i = 0; i < 30 && TransitionCanvas.current != null; i++) {
+			game.Step();
+		}
+	}
+
+	/// <summary>
+	/// Clicks the button, waits for that scene and for the transition to slide off.
+	/// </summary>
+	static void Go(GameFixture game, string button, string scene) {
+		Assert.True(game.Click(button), button);
+		Assert.True(game.StepUntilScene(scene, TransitionCanvas.IN_DELAY + 5), button + " -> " + scene);
+		Settle(game);
+	}
+
+	/// <summary>
+	/// Back on the end screen, as the level would bring it up again.
+	/// </summary>
+	static void Reload(GameFixture game, string scene) {
+		game.Load(scene);
+		game.Step();
+	}
+
+	[Fact]
+	public void WinButtonsGoWhereTheySay() {
+		using (GameFixture game = new GameFixture()) {
+			WinFirstLevel(game);
+			Assert.True(LevelSelectUI.Completed("level-first"));
+			Go(game, "cogButton", "Settings");
+			Go(game, "backButton", "Win");
+			Go(game, "playButton", "LevelSelect");
+			Reload(game, "Win");
+			Go(game, "retryButton", "Main");
+			Assert.Equal("level-first", GameController.inst.map.data.name);
+			Reload(game, "Win");
+			Go(game, "backButton", "Title");
+			Assert.Empty(EngineHost.exceptions);
+		}
+	}
+
+	[Fact]
+	public void WinShareAchievementsAndUnpaidRemoveAdsReachTheHostAndHoverSwapsTheBanner() {
+		using (GameFixture game = new GameFixture("Android")) {
+			WinFirstLevel(game);
+			AndroidHostMain.calls.Clear();
+			Assert.True(game.Click("shareButton"));
+			Assert.True(game.Click("achievementsButton"));
+			Assert.True(game.Click("removeAdsButton"));
+			game.Step(10);
+			Assert.Contains("openSharePanel(I beat level 1 in Green Ninja!  )", AndroidHostMain.calls);
+			Assert.Contains("showAchievements()", AndroidHostMain.calls);
+			Assert.Contains("removeAds()", AndroidHostMain.calls);
+			Assert.False(PlayerPrefs.HasKey("AdsRemoved"));
+
+			WinUI ui = GameObject.Find("WinUI").GetComponent<WinUI>();
+			Assert.True(EngineHost.Hover("removeAdsButton"));
+			Assert.Same(ui.removeAdAdBanner, ui.adBanner.sprite);
+			Assert.True(EngineHost.Hover("ralnozoButton"));
+			Assert.Same(ui.ralnozoAdBanner, ui.adBanner.sprite);
+			EngineHost.Hover(null);
+			Assert.Same(ui.adBannerButtons, ui.adBanner.sprite);
+			Assert.Equal("Win", game.Scene);
+			Assert.Empty(EngineHost.exceptions);
+		}
+	}
+
+	[Fact]
+	public void FailButtonsGoWhereTheySay() {
+		using (GameFixture game = new GameFixture()) {
+			DieOnTheFlame(game);
+			Go(game, "cogButton", "Settings");
+			Go(game, "backButton", "Fail");
+			Go(game, "retryButton", "Main");
+			Assert.Equal("level-flame", GameController.inst.map.data.name);
+			Reload(game, "Fail");
+			Go(game, "levelSelectButton", "LevelSelect");
+			Reload(game, "Fail");
+			Go(game, "backButton", "Title");
+			Assert.False(LevelSelectUI.Completed("level-flame"));
+			Assert.Empty(EngineHost.exceptions);
+		}
+	}
+
+	[Fact]
+	public void EndScreenKeysSpacePlaysOnOrRetriesAndEscapeGoesBack() {
+		using (GameFixture game = new GameFixture()) {
+			DieOnTheFlame(game);
+			string[][] keys = {
+				new[] { "Win", "Space", "LevelSelect" },
+				new[] { "Fail", "Space", "Main" },
+				new[] { "Win", "Escape", "Title" },
+				new[] { "Fail", "Escape", "Title" },
+				new[] { "Congrats", "Escape", "Title" }
+			};
+			foreach (string[] k in keys) {
+				Reload(game, k[0]);
+				Settle(game);
+				game.Press((KeyCode)System.Enum.Parse(typeof(KeyCode), k[1]));
+				Assert.True(game.StepUntilScene(k[2], TransitionCanvas.IN_DELAY + 5), string.Join(" ", k));
+				Settle(game);
+			}
+			Assert.Empty(EngineHost.exceptions);
+		}
+	}
+
+	[Fact]
+	public void SkipOnAndroidWatchesTheVideoCompletesTheLevelAndShowsWinOnce() {
+		using (GameFixture game = new GameFixture("Android")) {
+			DieOnTheFlame(game);
+			AndroidHostMain.calls.Clear();
+			Go(game, "skipButton", "Win");
+			Assert.Contains("showRewardedVideo()", AndroidHostMain.calls);
+			Assert.True(LevelSelectUI.Completed("level-flame"));
+			Assert.Equal(1, PlayerPrefs.GetInt("level_level-break"));
+
+			// A completed level is not skipped again.
+			Reload(game, "Fail");
+			FailUI ui = GameObject.Find("FailUI").GetComponent<FailUI>();
+			Assert.Same(ui.skipButtonDisabled, ui.skipButton.image.sprite);
+			Assert.False(game.Click("skipButton"));
+			Assert.Equal("Fail", game.Scene);
+			Assert.Empty(EngineHost.exceptions);
+		}
+	}
+
+	[Fact]
+	public void CompletingTheLastLevelShowsCongratsWithShareAndBack() {
+		using (GameFixture game = new GameFixture("Android")) {
+			string[] path = LevelSelectUI.LEVELS_PATH;
+			for (int i = 0; i < path.Length - 1; i++) {
+				PlayerPrefs.SetInt("level_" + path[i], 3);
+			}
+			game.PlayLevel(path[path.Length - 1]);
+			game.Press(KeyCode.RightArrow);
+			game.Step(60);
+			game.Press(KeyCode.UpArrow);
+			Assert.True(game.StepUntilScene("Congrats", 300));
+			Settle(game);
+			AndroidHostMain.calls.Clear();
+			Assert.True(game.Click("shareButton"));
+			Assert.Contains("openSharePanel(I beat Green Ninja!  )", AndroidHostMain.calls);
+			Go(game, "backButton", "Title");
+			Assert.Empty(EngineHost.exceptions);
+		}
+	}
+
+	[Fact]
+	public void CompleteLevelUnlocksTheNextCountsOnceAndEndsTheGameOnlyOnTheLastWithAllDone() {
+		using (GameFixture game = new GameFixture()) {
+			PlayerPrefs.SetInt("tracking_levels_completed", 19);
+			game.Load("Intro");
+			game.Step();
+			string[] path = LevelSelectUI.LEVELS_PATH;
+			int last = path.Length - 1;
+
+			Assert.False(LevelSelectUI.CompleteLevel(path[0], 0));
+			Assert.True(LevelSelectUI.Completed(path[0]));
+			Assert.Equal(1, PlayerPrefs.GetInt("level_" + path[1]));
+			Assert.Equal(20, PlayerPrefs.GetInt("tracking_levels_completed"));
+			Assert.True(Achievements.unlocked.ContainsKey(Achievements.ID.COMPLETE_20_LEVELS));
+			Assert.False(Achievements.unlocked.ContainsKey(Achievements.ID.COMPLETE_40_LEVELS));
+
+			// A replay counts nothing and leaves the opened next level as it is.
+			PlayerPrefs.SetInt("level_" + path[1], 2);
+			Assert.False(LevelSelectUI.CompleteLevel(path[0], 0));
+			Assert.Equal(20, PlayerPrefs.GetInt("tracking_levels_completed"));
+			Assert.Equal(2, PlayerPrefs.GetInt("level_" + path[1]));
+
+			// Skippable: not completed and not the last.
+			Assert.True(LevelSelectUI.Skippable(path[1], 1));
+			Assert.False(LevelSelectUI.Skippable(path[0], 0));
+			Assert.False(LevelSelectUI.Skippable(path[last], last));
+
+			// The last level with others still open does not end the game.
+			Assert.False(LevelSelectUI.CompleteLevel(path[last], last));
+			Assert.True(Achievements.unlocked.ContainsKey(Achievements.ID.COMPLETE_LAST_LEVEL));
+			Assert.False(Achievements.unlocked.ContainsKey(Achievements.ID.COMPLETE_ALL_LEVELS));
+			for (int i = 2; i < last; i++) {
+				PlayerPrefs.SetInt("level_" + path[i], 3);
+			}
+			// Completing the path on another level than the last does not end it either.
+			Assert.False(LevelSelectUI.CompleteLevel(path[1], 1));
+			Assert.True(Achievements.unlocked.ContainsKey(Achievements.ID.COMPLETE_ALL_LEVELS));
+			Assert.True(LevelSelectUI.CompleteLevel(path[last], last));
+			Assert.Empty(EngineHost.exceptions);
+		}
+	}
+}
