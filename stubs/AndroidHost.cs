@@ -11,19 +11,17 @@ namespace UnityEngine
 {
     public class AndroidJavaClass
     {
-        readonly string className;
-
-        public AndroidJavaClass(string className) { this.className = className; }
+        public AndroidJavaClass(string className) { }
 
         public void CallStatic(string methodName, params object[] args)
         {
-            AndroidHostMain.Call(className, methodName, args);
+            AndroidHostMain.Call(methodName, args);
         }
 
         // The host's answer if it is a ReturnType, else default(ReturnType).
         public ReturnType CallStatic<ReturnType>(string methodName, params object[] args)
         {
-            object result = AndroidHostMain.Call(className, methodName, args);
+            object result = AndroidHostMain.Call(methodName, args);
             return result is ReturnType ? (ReturnType)result : default(ReturnType);
         }
     }
@@ -53,7 +51,7 @@ public static class AndroidHostMain
         signedIn = false;
     }
 
-    public static object Call(string className, string method, object[] args)
+    public static object Call(string method, object[] args)
     {
         string line = method + "(" + string.Join(", ", Array.ConvertAll(args ?? new object[0], Format)) + ")";
         calls.Add(line);

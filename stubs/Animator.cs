@@ -1,4 +1,4 @@
-// Stand-in for the engine's Animator without controllers: it keeps parameters and records
+// Stand-in for the engine's Animator without controllers: it keeps bool parameters and records
 // triggers; normalizedTime advances by speed per second of game time while enabled and active;
 // fullPathHash is 0 (no state machine here).
 using System.Collections.Generic;
@@ -17,7 +17,6 @@ namespace UnityEngine
     {
         internal float animSpeed = 1f;
         internal float normalizedTime;
-        internal readonly Dictionary<string, int> ints = new Dictionary<string, int>();
         internal readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
         // Every SetTrigger call in order, for tests.
         public readonly List<string> triggers = new List<string>();
@@ -26,14 +25,7 @@ namespace UnityEngine
 
         public void SetTrigger(string name) { CheckAlive(); triggers.Add(name); }
 
-        public void SetInteger(string name, int value) { CheckAlive(); ints[name] = value; }
-
-        public int GetInteger(string name)
-        {
-            CheckAlive();
-            int v;
-            return ints.TryGetValue(name, out v) ? v : 0;
-        }
+        public void SetInteger(string name, int value) { CheckAlive(); }
 
         public void SetBool(string name, bool value) { CheckAlive(); bools[name] = value; }
 

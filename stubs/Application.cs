@@ -10,14 +10,10 @@ namespace UnityEngine
 {
     public enum RuntimePlatform
     {
-        OSXEditor = 0,
-        OSXPlayer = 1,
         WindowsPlayer = 2,
-        WindowsEditor = 7,
         IPhonePlayer = 8,
         Android = 11,
         LinuxPlayer = 13,
-        WebGLPlayer = 17,
     }
 
     public class AsyncOperation
@@ -27,7 +23,6 @@ namespace UnityEngine
         internal AsyncOperation() { }
 
         public bool isDone { get { return done; } }
-        public float progress { get { return done ? 1f : 0f; } }
     }
 
     public static class Application
@@ -46,7 +41,7 @@ namespace UnityEngine
 
         public static string dataPath { get { return Path.Combine(Directory.GetCurrentDirectory(), "Data"); } }
 
-        public static int targetFrameRate { get; set; } = -1;
+        public static int targetFrameRate { set { } }
 
         // Name of the last scene loaded ("" before the first); changes when a load completes.
         public static string loadedLevelName { get { return EngineHost.loadedLevel; } }
@@ -99,9 +94,5 @@ namespace UnityEngine
         internal const float FrameTime = 1f / 60f;
 
         public static float deltaTime { get { return FrameTime; } }
-        public static int frameCount { get { return EngineHost.frameCount; } }
-        // Game time: frames / 60.
-        public static float time { get { return EngineHost.frameCount / 60f; } }
-        public static float realtimeSinceStartup { get { return EngineHost.frameCount / 60f; } }
     }
 }

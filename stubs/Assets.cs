@@ -1,12 +1,8 @@
 // Stand-in for the engine's asset types: Sprite, Texture2D, TextAsset, Font (AudioClip is in
 // Audio.cs). Sizes are in pixels; sprite bounds are in world units (pixels / pixelsPerUnit).
-using System;
-using System.IO;
-using System.Text;
-
 namespace UnityEngine
 {
-    public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
+    public enum FilterMode { Point = 0 }
 
     public class Texture2D : Object
     {
@@ -16,7 +12,7 @@ namespace UnityEngine
 
         public int width { get { CheckAlive(); return w; } }
         public int height { get { CheckAlive(); return h; } }
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
+        public FilterMode filterMode { set { } }
 
         // Size from a PNG's IHDR header, or null if the bytes are not a PNG.
         internal static Texture2D FromPng(byte[] data)
@@ -31,7 +27,6 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        internal Texture2D tex;
         internal Rect r;
         internal Vector2 pivotPx;
         internal float ppu;
@@ -39,20 +34,16 @@ namespace UnityEngine
         Sprite() { }
 
         // pivot is normalized (0.5, 0.5 = centre).
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
         {
             Sprite s = new Sprite();
-            s.tex = texture;
             s.r = rect;
             s.pivotPx = new Vector2(pivot.x * rect.width, pivot.y * rect.height);
             s.ppu = pixelsPerUnit;
             return s;
         }
 
-        public Texture2D texture { get { CheckAlive(); return tex; } }
         public Rect rect { get { CheckAlive(); return r; } }
-        public Vector2 pivot { get { CheckAlive(); return pivotPx; } }
-        public float pixelsPerUnit { get { CheckAlive(); return ppu; } }
 
         // Local bounds: size = rect size / ppu, min = -pivot / ppu.
         public Bounds bounds
@@ -69,20 +60,14 @@ namespace UnityEngine
 
     public class TextAsset : Object
     {
-        internal string content = "";
+        internal string content;
 
-        public TextAsset() { }
         public TextAsset(string text) { content = text ?? ""; }
 
         public string text { get { CheckAlive(); return content; } }
-        public byte[] bytes { get { CheckAlive(); return Encoding.UTF8.GetBytes(content); } }
-
-        public override string ToString() { return content; }
     }
 
     public class Font : Object
     {
-        public Font() { }
-        public Font(string name) { objName = name; }
     }
 }

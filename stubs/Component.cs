@@ -15,14 +15,6 @@ namespace UnityEngine
 
         public Transform transform { get { CheckAlive(); return go.tr; } }
 
-        internal override string GetName() { CheckAlive(); return go.objName; }
-        internal override void SetName(string value) { CheckAlive(); go.objName = value; }
-
-        public override string ToString()
-        {
-            return destroyed ? "null" : go.objName + " (" + GetType().FullName + ")";
-        }
-
         public T GetComponent<T>() { CheckAlive(); return go.GetComponent<T>(); }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
@@ -32,10 +24,6 @@ namespace UnityEngine
         }
 
         public T GetComponentInChildren<T>() { CheckAlive(); return go.GetComponentInChildren<T>(); }
-
-        public void SendMessage(string methodName) { CheckAlive(); go.Send(methodName, false, null); }
-
-        public void SendMessage(string methodName, object value) { CheckAlive(); go.Send(methodName, true, value); }
 
         // Adding this component turns the object's Transform into a RectTransform.
         internal virtual bool NeedsRectTransform { get { return false; } }
@@ -54,20 +42,17 @@ namespace UnityEngine
             set { CheckAlive(); isEnabled = value; }
         }
 
-        public bool isActiveAndEnabled { get { CheckAlive(); return isEnabled && go.ActiveInHierarchy; } }
-
         internal override void CopyState(Component src, Cloner cloner)
         {
             isEnabled = ((Behaviour)src).isEnabled;
         }
     }
 
-    // Handle of a running coroutine (a stack of nested enumerators).
+    // Handle of a running coroutine.
     public sealed class Coroutine
     {
         internal MonoBehaviour owner;
         internal IEnumerator root;
-        internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object waitFor;
         internal int yieldFrame;
         internal bool done;
@@ -80,7 +65,7 @@ namespace UnityEngine
         internal bool awoken, started;
 
         // Runs the routine at once up to its first yield; it then resumes each frame after the
-        // updates (yield null: next frame; WWW/AsyncOperation/Coroutine: once done).
+        // updates (yield null: next frame; WWW/AsyncOperation: once done).
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             CheckAlive();
@@ -93,7 +78,6 @@ namespace UnityEngine
             Coroutine c = new Coroutine();
             c.owner = this;
             c.root = routine;
-            c.stack.Push(routine);
             EngineHost.coroutines.Add(c);
             EngineHost.Step(c);
             return c;
@@ -114,11 +98,6 @@ namespace UnityEngine
         {
             foreach (Coroutine c in EngineHost.coroutines)
                 if (!c.done && c.owner == this && ReferenceEquals(c.root, routine)) c.done = true;
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null && routine.owner == this) routine.done = true;
         }
 
         // Calls the method (any access, no parameters) after the delay in game time (1/60 s a

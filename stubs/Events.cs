@@ -24,13 +24,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) { runtime.Add(call); }
 
-        public void RemoveListener(UnityAction call) { runtime.Remove(call); }
-
-        // Removes the runtime listeners only; persistent ones stay.
-        public void RemoveAllListeners() { runtime.Clear(); }
-
-        public int GetPersistentEventCount() { return persistent.Count; }
-
         // A method without parameters (any access) on the target.
         public void AddPersistentListener(Object target, string methodName)
         {

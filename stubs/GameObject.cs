@@ -1,4 +1,4 @@
-// Stand-in for the engine's GameObject: a named, activatable holder of components with a
+// Stand-in for the engine's GameObject: a named holder of components with a
 // Transform (swapped for a RectTransform when a UI component or Canvas is added).
 using System;
 using System.Collections.Generic;
@@ -10,11 +10,8 @@ namespace UnityEngine
     {
         internal readonly List<Component> components = new List<Component>();
         internal Transform tr;
-        internal bool active = true;
         internal bool prefabRoot;   // set by EngineHost.NewPrefab: the hierarchy under it is a prefab
         internal bool persistent;   // DontDestroyOnLoad (meaningful on roots)
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name)
         {
@@ -31,41 +28,14 @@ namespace UnityEngine
             EngineHost.OnComponentAdded(c);
         }
 
-        internal bool InPrefab { get { return tr.RootT.go.prefabRoot; } }
-
-        internal bool ActiveInHierarchy
-        {
-            get
-            {
-                for (Transform t = tr; t != null; t = t.parentT)
-                {
-                    if (!t.go.active) return false;
-                    if (t.parentT == null && t.go.prefabRoot) return false;
-                }
-                return true;
-            }
-        }
+        // False for prefab objects, which sit outside the scene.
+        internal bool ActiveInHierarchy { get { return !tr.RootT.go.prefabRoot; } }
 
         public Transform transform { get { CheckAlive(); return tr; } }
-
-        public bool activeSelf { get { CheckAlive(); return active; } }
-
-        // False for prefab objects, which sit outside the scene.
-        public bool activeInHierarchy { get { CheckAlive(); return ActiveInHierarchy; } }
-
-        public void SetActive(bool value)
-        {
-            CheckAlive();
-            if (active == value) return;
-            active = value;
-            if (value) EngineHost.AwakeSubtree(this);
-        }
 
         public T AddComponent<T>() where T : Component
         {
             CheckAlive();
-            if (typeof(Transform).IsAssignableFrom(typeof(T)))
-                throw new InvalidOperationException("A Transform can't be added");
             T c = (T)Activator.CreateInstance(typeof(T), true);
             if (c.NeedsRectTransform) EnsureRectTransform();
             Attach(c);
@@ -106,13 +76,12 @@ namespace UnityEngine
             return default(T);
         }
 
-        // Self and descendants; without includeInactive, objects that are inactive (relative to
-        // this one) are skipped.
+        // Self and descendants (no object is ever inactive here, so includeInactive changes nothing).
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             CheckAlive();
             List<T> found = new List<T>();
-            Collect(tr, includeInactive, found);
+            Collect(tr, found);
             return found.ToArray();
         }
 
@@ -122,13 +91,12 @@ namespace UnityEngine
             return all.Length > 0 ? all[0] : default(T);
         }
 
-        static void Collect<T>(Transform t, bool includeInactive, List<T> found)
+        static void Collect<T>(Transform t, List<T> found)
         {
-            if (!includeInactive && !t.go.active) return;
             foreach (Component c in t.go.components)
                 if (c is T) found.Add((T)(object)c);
             foreach (Transform child in t.children.ToArray())
-                Collect(child, includeInactive, found);
+                Collect(child, found);
         }
 
         // The first active scene object of that name (persistent ones included; prefabs excluded).

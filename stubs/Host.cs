@@ -64,7 +64,7 @@ namespace UnityEngine
             return go;
         }
 
-        // The key is down during the next frame only (GetKeyDown and GetKey).
+        // The key is down during the next frame only (GetKeyDown).
         public static void PressKey(KeyCode key) { Input.pendingKeys.Add(key); }
 
         // Mouse button 0 and position from the next frame on.
@@ -137,7 +137,7 @@ namespace UnityEngine
             if (next != null)
                 foreach (Component c in next.components.ToArray())
                     if (c is IPointerEnterHandler && !c.destroyed)
-                        Guard(() => ((IPointerEnterHandler)c).OnPointerEnter(new PointerEventData { position = Input.mouse }));
+                        Guard(() => ((IPointerEnterHandler)c).OnPointerEnter(new PointerEventData()));
             return next != null || string.IsNullOrEmpty(objectName);
         }
 
@@ -345,49 +345,31 @@ namespace UnityEngine
         {
             if (waitFor is WWW) return ((WWW)waitFor).isDone;
             if (waitFor is AsyncOperation) return ((AsyncOperation)waitFor).isDone;
-            if (waitFor is Coroutine) return ((Coroutine)waitFor).done;
             return true;
         }
 
-        // Runs the coroutine to its next yield. A yielded IEnumerator runs nested; when it ends,
-        // the outer one goes on at once.
+        // Runs the coroutine to its next yield.
         internal static void Step(Coroutine c)
         {
-            while (!c.done)
+            bool more;
+            try
             {
-                if (c.stack.Count == 0)
-                {
-                    c.done = true;
-                    return;
-                }
-                IEnumerator top = c.stack.Peek();
-                bool more;
-                try
-                {
-                    more = top.MoveNext();
-                }
-                catch (Exception e)
-                {
-                    LogException(e);
-                    c.done = true;
-                    return;
-                }
-                if (c.done) return;  // stopped from inside
-                if (!more)
-                {
-                    c.stack.Pop();
-                    continue;
-                }
-                object y = top.Current;
-                if (y is IEnumerator)
-                {
-                    c.stack.Push((IEnumerator)y);
-                    continue;
-                }
-                c.waitFor = y;
-                c.yieldFrame = frameCount;
+                more = c.root.MoveNext();
+            }
+            catch (Exception e)
+            {
+                LogException(e);
+                c.done = true;
                 return;
             }
+            if (c.done) return;  // stopped from inside
+            if (!more)
+            {
+                c.done = true;
+                return;
+            }
+            c.waitFor = c.root.Current;
+            c.yieldFrame = frameCount;
         }
 
         internal static void AddInvoke(MonoBehaviour target, string method, float seconds)
@@ -410,21 +392,8 @@ namespace UnityEngine
             }
         }
 
-        internal static void DestroyNow(Object obj)
-        {
-            if (obj.destroyed) return;
-            if (obj is GameObject) DestroyGameObject((GameObject)obj);
-            else if (obj is Transform) Console.Error.WriteLine("Can't destroy Transform component of '" + ((Transform)obj).go.objName + "'.");
-            else if (obj is Component)
-            {
-                Component c = (Component)obj;
-                MonoBehaviour mb = c as MonoBehaviour;
-                if (mb != null && mb.awoken) CallMessage(mb, "OnDestroy");
-                c.go.components.Remove(c);
-                c.destroyed = true;
-            }
-            else obj.destroyed = true;
-        }
+        // The game destroys GameObjects only.
+        internal static void DestroyNow(Object obj) { DestroyGameObject((GameObject)obj); }
 
         // OnDestroy runs on components that had their Awake; then the object and its children
         // leave the hierarchy and count as destroyed.

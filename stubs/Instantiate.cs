@@ -1,15 +1,13 @@
-// Stand-in for the engine's Instantiate: copies a whole hierarchy. Game components get their
-// fields copied as the engine serializes them (public and [SerializeField] fields of serializable
-// types along the class chain; not static, readonly, [NonSerialized], delegates, dictionaries or
-// interfaces; other fields keep the values the constructor gives them). References to objects and
-// components inside the original hierarchy point at their copies, also inside arrays, List<T> and
-// [Serializable] classes. Engine components copy their own state (CopyState).
+// Stand-in for the engine's Instantiate: copies a whole GameObject hierarchy. Game components get
+// their public instance fields copied along the class chain when of a serializable type
+// (primitives, enums, strings, engine objects and value types, and arrays and List<T> of those);
+// other fields keep the values the constructor gives them. References to objects and components
+// inside the original hierarchy point at their copies, also inside arrays and List<T>. Engine
+// components copy their own state (CopyState).
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Runtime.CompilerServices;
-using UnityEngine.Events;
 
 namespace UnityEngine
 {
@@ -24,25 +22,18 @@ namespace UnityEngine
             return !ReferenceEquals(o, null) && map.TryGetValue(o, out copy) ? copy : o;
         }
 
-        // An active root-level copy (active unless the original root is inactive); Awake runs on
-        // it before this returns.
+        // A root-level copy (the game copies prefab roots only, so local values stay as they are);
+        // Awake runs on it before this returns.
         internal static Object Instantiate(Object original)
         {
             if (ReferenceEquals(original, null)) throw new ArgumentException("The Object you want to instantiate is null.");
             original.CheckAlive();
             GameObject src = original as GameObject;
-            if (src == null && original is Component) src = ((Component)original).go;
-            if (src == null) throw new NotSupportedException("Only GameObjects and components can be instantiated here");
+            if (src == null) throw new NotSupportedException("Only GameObjects can be instantiated here");
 
             Cloner cloner = new Cloner();
             GameObject copy = cloner.CloneTree(src, null);
             copy.objName = src.objName + "(Clone)";
-            if (src.tr.parentT != null)
-            {
-                copy.tr.lp = src.tr.position;
-                copy.tr.lr = src.tr.WorldRotation();
-                copy.tr.ls = src.tr.WorldScale();
-            }
             foreach (Component s in cloner.sources)
                 ((Component)cloner.map[s]).CopyState(s, cloner);
             EngineHost.AwakeSubtree(copy);
@@ -52,7 +43,6 @@ namespace UnityEngine
         GameObject CloneTree(GameObject src, GameObject parent)
         {
             GameObject g = new GameObject(src.objName);
-            g.active = src.active;
             if (src.tr is RectTransform)
             {
                 g.EnsureRectTransform();
@@ -82,17 +72,12 @@ namespace UnityEngine
         }
 
         // Copies the serialized fields of a game component (class chain below MonoBehaviour).
-        internal void CopyFields(object src, object dst, Type stopAt, int depth)
+        internal void CopyFields(MonoBehaviour src, MonoBehaviour dst)
         {
-            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-            for (Type t = src.GetType(); t != null && t != stopAt && t != typeof(object); t = t.BaseType)
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly;
+            for (Type t = src.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(flags))
-                {
-                    if (f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
-                    if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
-                    if (!IsSerializable(f.FieldType)) continue;
-                    f.SetValue(dst, CopyValue(f.GetValue(src), f.FieldType, depth));
-                }
+                    if (IsSerializable(f.FieldType)) f.SetValue(dst, CopyValue(f.GetValue(src)));
         }
 
         static bool IsSerializable(Type t)
@@ -107,48 +92,32 @@ namespace UnityEngine
         static bool IsElementSerializable(Type t)
         {
             if (t.IsPrimitive || t.IsEnum || t == typeof(string)) return true;
-            if (typeof(Object).IsAssignableFrom(t) || typeof(UnityEvent).IsAssignableFrom(t)) return true;
-            if (t.IsValueType && t.Namespace != null && t.Namespace.StartsWith("UnityEngine")) return true;
-            if (t.IsArray || t.IsGenericType || t.IsAbstract || t.IsInterface || typeof(Delegate).IsAssignableFrom(t)) return false;
-            return t.IsDefined(typeof(SerializableAttribute), false) && !(t.Namespace != null && t.Namespace.StartsWith("System"));
+            if (typeof(Object).IsAssignableFrom(t)) return true;
+            return t.IsValueType && t.Namespace != null && t.Namespace.StartsWith("UnityEngine");
         }
 
-        object CopyValue(object value, Type type, int depth)
+        // Primitives, enums, strings and engine value types are kept as they are.
+        object CopyValue(object value)
         {
             if (value == null) return null;
             Object o = value as Object;
             if (!ReferenceEquals(o, null)) return Remap(o);
             Type vt = value.GetType();
-            if (vt.IsPrimitive || vt.IsEnum || value is string) return value;
-            if (value is UnityEvent)
-            {
-                UnityEvent e = (UnityEvent)Activator.CreateInstance(vt, true);
-                e.CopyPersistentFrom((UnityEvent)value, this);
-                return e;
-            }
-            if (vt.IsValueType && vt.Namespace != null && vt.Namespace.StartsWith("UnityEngine")) return value;
-            if (depth > 10) return null;
             if (vt.IsArray)
             {
                 Array a = (Array)value;
                 Array copy = Array.CreateInstance(vt.GetElementType(), a.Length);
-                for (int i = 0; i < a.Length; i++) copy.SetValue(CopyValue(a.GetValue(i), vt.GetElementType(), depth + 1), i);
+                for (int i = 0; i < a.Length; i++) copy.SetValue(CopyValue(a.GetValue(i)), i);
                 return copy;
             }
             if (vt.IsGenericType && vt.GetGenericTypeDefinition() == typeof(List<>))
             {
                 IList list = (IList)value;
                 IList copy = (IList)Activator.CreateInstance(vt);
-                Type et = vt.GetGenericArguments()[0];
-                foreach (object item in list) copy.Add(CopyValue(item, et, depth + 1));
+                foreach (object item in list) copy.Add(CopyValue(item));
                 return copy;
             }
-            // [Serializable] class or struct of the game: copied field by field.
-            object obj;
-            try { obj = Activator.CreateInstance(vt, true); }
-            catch (MissingMethodException) { obj = RuntimeHelpers.GetUninitializedObject(vt); }
-            CopyFields(value, obj, typeof(object), depth + 1);
-            return obj;
+            return value;
         }
     }
 
@@ -157,7 +126,7 @@ namespace UnityEngine
         internal override void CopyState(Component src, Cloner cloner)
         {
             base.CopyState(src, cloner);
-            cloner.CopyFields(src, this, typeof(MonoBehaviour), 0);
+            cloner.CopyFields((MonoBehaviour)src, this);
         }
     }
 }

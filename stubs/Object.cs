@@ -21,12 +21,9 @@ namespace UnityEngine
 
         public string name
         {
-            get { return GetName(); }
-            set { SetName(value); }
+            get { CheckAlive(); return objName; }
+            set { CheckAlive(); objName = value; }
         }
-
-        internal virtual string GetName() { CheckAlive(); return objName; }
-        internal virtual void SetName(string value) { CheckAlive(); objName = value; }
 
         internal void CheckAlive()
         {
@@ -78,26 +75,21 @@ namespace UnityEngine
             EngineHost.DestroyNow(obj);
         }
 
-        // Marks the root of the object's hierarchy as kept across scene loads.
+        // Marks the root of the GameObject's hierarchy as kept across scene loads.
         public static void DontDestroyOnLoad(Object target)
         {
             if (ReferenceEquals(target, null)) return;
             target.CheckAlive();
-            GameObject go = target as GameObject;
-            if (go == null && target is Component) go = ((Component)target).go;
-            if (go == null) return;
-            go.tr.RootT.go.persistent = true;
+            ((GameObject)target).tr.RootT.go.persistent = true;
         }
 
-        // Live objects (or components) of type T on active scene objects, persistent ones included.
+        // Live components of type T on active scene objects, persistent ones included.
         public static T[] FindObjectsOfType<T>() where T : Object
         {
             List<T> found = new List<T>();
             foreach (GameObject go in EngineHost.objects.ToArray())
             {
                 if (go.destroyed || !go.ActiveInHierarchy) continue;
-                T asGo = go as Object as T;
-                if (asGo != null) found.Add(asGo);
                 foreach (Component c in go.components)
                 {
                     T t = c as T;

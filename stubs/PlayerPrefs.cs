@@ -35,9 +35,6 @@ namespace UnityEngine
             }
         }
 
-        // Reads the file again (for tests).
-        public static void Reload() { Load(CurrentPath); }
-
         static void Load(string path)
         {
             values = new Dictionary<string, object>();
@@ -84,19 +81,15 @@ namespace UnityEngine
 
         public static void SetInt(string key, int value) { Values[key] = value; Save(); }
 
-        public static string GetString(string key) { return GetString(key, ""); }
-
-        public static string GetString(string key, string defaultValue)
+        public static string GetString(string key)
         {
             object v;
-            return Values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue;
+            return Values.TryGetValue(key, out v) && v is string ? (string)v : "";
         }
 
         public static void SetString(string key, string value) { Values[key] = value ?? ""; Save(); }
 
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
-
-        public static void DeleteAll() { Values.Clear(); Save(); }
 
         static string Escape(string s)
         {

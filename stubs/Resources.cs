@@ -1,9 +1,9 @@
 // Stand-in for the engine's Resources: assets are files under "Resources" beside the program
-// (AppContext.BaseDirectory). The type comes from the extension: .xml/.txt -> TextAsset,
-// .wav -> AudioClip, .png -> Sprite (pixel size from the PNG header, pivot at the centre,
-// 1 pixel per unit; asked for as Texture2D it gives the sprite's texture), .ttf/.otf/.fontdata ->
-// Font; other files are ignored. An asset's name is its file name without extension; paths match
-// without regard to case. Loaded assets are cached, so a path always gives the same object.
+// (AppContext.BaseDirectory). The type comes from the extension: .xml -> TextAsset, .wav ->
+// AudioClip, .png -> Sprite (pixel size from the PNG header, pivot at the centre, 1 pixel per
+// unit), .ttf -> Font; other files are ignored. An asset's name is its file name without
+// extension; paths match without regard to case. Loaded assets are cached, so a path always gives
+// the same object.
 // LoadAll takes the whole folder with its subfolders, sorted by file name (without extension) in
 // natural order: runs of digits compare by value, everything else by ordinal character code
 // (so "x_2" < "x_10" and "x_00" ... "x_52" keep sheet order); ties go by relative path.
@@ -92,41 +92,30 @@ namespace UnityEngine
         static Object LoadFile(string file, Type wanted)
         {
             string ext = Path.GetExtension(file).ToLowerInvariant();
-            bool wantTexture = wanted == typeof(Texture2D);
-            string key = file + (wantTexture ? "|texture" : "");
             Object asset;
-            if (cache.TryGetValue(key, out asset) && !asset.destroyed)
+            if (cache.TryGetValue(file, out asset))
                 return wanted.IsInstanceOfType(asset) ? asset : null;
             string name = Path.GetFileNameWithoutExtension(file);
             switch (ext)
             {
                 case ".xml":
-                case ".txt":
                     asset = new TextAsset(File.ReadAllText(file));
                     break;
                 case ".wav":
                     asset = new AudioClip(name);
                     break;
                 case ".png":
-                    if (wantTexture)
-                    {
-                        asset = ((Sprite)LoadFile(file, typeof(Sprite))).tex;
-                        break;
-                    }
                     Texture2D tex = Texture2D.FromPng(File.ReadAllBytes(file)) ?? new Texture2D(0, 0);
-                    tex.objName = name;
                     asset = Sprite.Create(tex, new Rect(0, 0, tex.w, tex.h), new Vector2(0.5f, 0.5f), 1f);
                     break;
                 case ".ttf":
-                case ".otf":
-                case ".fontdata":
                     asset = new Font();
                     break;
                 default:
                     return null;
             }
             asset.objName = name;
-            cache[key] = asset;
+            cache[file] = asset;
             return wanted.IsInstanceOfType(asset) ? asset : null;
         }
 

@@ -32,17 +32,9 @@ namespace UnityEngine
             set { CheckAlive(); lp = value; }
         }
 
-        public Quaternion localRotation
-        {
-            get { CheckAlive(); return lr; }
-            set { CheckAlive(); lr = value; }
-        }
+        public Quaternion localRotation { set { CheckAlive(); lr = value; } }
 
-        public Vector3 localScale
-        {
-            get { CheckAlive(); return ls; }
-            set { CheckAlive(); ls = value; }
-        }
+        public Vector3 localScale { set { CheckAlive(); ls = value; } }
 
         public Vector3 position
         {
@@ -50,17 +42,9 @@ namespace UnityEngine
             set { CheckAlive(); lp = parentT == null ? value : parentT.InverseTransformPoint(value); }
         }
 
-        public Quaternion rotation
-        {
-            get { CheckAlive(); return WorldRotation(); }
-            set { CheckAlive(); lr = parentT == null ? value : Quaternion.Inverse(parentT.WorldRotation()) * value; }
-        }
-
-        // Product of the local scales up the chain.
-        public Vector3 lossyScale { get { CheckAlive(); return WorldScale(); } }
-
         internal Quaternion WorldRotation() { return parentT == null ? lr : parentT.WorldRotation() * lr; }
 
+        // Product of the local scales up the chain.
         internal Vector3 WorldScale() { return parentT == null ? ls : Vector3.Scale(parentT.WorldScale(), ls); }
 
         // Local point of this transform to world space (scale, then rotation, then position, up the chain).
@@ -85,15 +69,7 @@ namespace UnityEngine
         }
 
         // Setting keeps the world position, rotation and scale (SetParent(value, true)).
-        public Transform parent
-        {
-            get { CheckAlive(); return parentT; }
-            set { SetParent(value, true); }
-        }
-
-        public Transform root { get { CheckAlive(); return RootT; } }
-
-        public void SetParent(Transform p) { SetParent(p, true); }
+        public Transform parent { set { SetParent(value, true); } }
 
         public void SetParent(Transform p, bool worldPositionStays)
         {
@@ -125,8 +101,6 @@ namespace UnityEngine
 
         public int childCount { get { CheckAlive(); return children.Count; } }
 
-        public Transform GetChild(int index) { CheckAlive(); return children[index]; }
-
         // Iterates a snapshot of the direct children in sibling order.
         public IEnumerator GetEnumerator()
         {
@@ -145,13 +119,6 @@ namespace UnityEngine
         {
             get { CheckAlive(); return size; }
             set { CheckAlive(); size = value; }
-        }
-
-        // Anchors and pivot are taken as centred, so this is the local position's x and y.
-        public Vector2 anchoredPosition
-        {
-            get { CheckAlive(); return new Vector2(lp.x, lp.y); }
-            set { CheckAlive(); lp = new Vector3(value.x, value.y, lp.z); }
         }
     }
 }

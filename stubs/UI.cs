@@ -1,5 +1,6 @@
 // Stand-in for the engine's UI components, headless: Canvas, Graphic (Image, Text), Button with
-// its click event, SpriteState and GraphicRaycaster keep their state; nothing is drawn.
+// its click event and GraphicRaycaster keep their state (a SpriteState is taken and dropped);
+// nothing is drawn.
 // Adding a Canvas, Graphic or Button gives the object a RectTransform.
 using UnityEngine.Events;
 
@@ -52,20 +53,12 @@ namespace UnityEngine.UI
         public string text { get { CheckAlive(); return content; } set { CheckAlive(); content = value; } }
         public Font font { get { CheckAlive(); return fnt; } set { CheckAlive(); fnt = value; } }
         public int fontSize { get { CheckAlive(); return size; } set { CheckAlive(); size = value; } }
-
-        internal override void CopyState(Component src, Cloner cloner)
-        {
-            base.CopyState(src, cloner);
-            Text s = (Text)src;
-            content = s.content; fnt = s.fnt; size = s.size;
-        }
     }
 
     public struct SpriteState
     {
-        public Sprite highlightedSprite { get; set; }
-        public Sprite pressedSprite { get; set; }
-        public Sprite disabledSprite { get; set; }
+        public Sprite highlightedSprite { set { } }
+        public Sprite pressedSprite { set { } }
     }
 
     public class Button : Behaviour
@@ -75,7 +68,6 @@ namespace UnityEngine.UI
         internal Image img;
         internal ButtonClickedEvent click = new ButtonClickedEvent();
         internal bool canInteract = true;
-        internal SpriteState sprites;
 
         // The Image on the same object unless set.
         public Image image
@@ -89,11 +81,11 @@ namespace UnityEngine.UI
             set { CheckAlive(); img = value; }
         }
 
-        public ButtonClickedEvent onClick { get { CheckAlive(); return click; } set { CheckAlive(); click = value; } }
+        public ButtonClickedEvent onClick { get { CheckAlive(); return click; } }
 
         public bool interactable { get { CheckAlive(); return canInteract; } set { CheckAlive(); canInteract = value; } }
 
-        public SpriteState spriteState { get { CheckAlive(); return sprites; } set { CheckAlive(); sprites = value; } }
+        public SpriteState spriteState { set { CheckAlive(); } }
 
         internal override bool NeedsRectTransform { get { return true; } }
 
@@ -105,7 +97,6 @@ namespace UnityEngine.UI
             Button s = (Button)src;
             img = (Image)cloner.Remap(s.img);
             canInteract = s.canInteract;
-            sprites = s.sprites;
             click = new ButtonClickedEvent();
             click.CopyPersistentFrom(s.click, cloner);
         }

@@ -69,10 +69,8 @@ namespace UnityEngine
             finished = true;
         }
 
-        public string url { get { return address; } }
         public bool isDone { get { return finished; } }
         public string error { get { return finished ? err : null; } }
-        public byte[] bytes { get { return finished ? data : new byte[0]; } }
         // UTF-8, without a leading byte-order mark.
         public string text
         {
