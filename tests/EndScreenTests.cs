@@ -10,7 +10,7 @@ public class EndScreenTests {
 		game.PlayLevel("level-first");
 		game.Press(KeyCode.RightArrow);
 		Assert.True(game.StepUntilScene("Win", 200));
-		Settle(game);
+		game.Settle();
 	}
 
 	/// <summary>
@@ -20,22 +20,7 @@ public class EndScreenTests {
 		game.PlayLevel("level-flame");
 		game.Press(KeyCode.RightArrow);
 		Assert.True(game.StepUntilScene("Fail", 200));
-		Settle(game);
-	}
-
-	static void Settle(GameFixture game) {
-		for (int i = 0; i < 30 && TransitionCanvas.current != null; i++) {
-			game.Step();
-		}
-	}
-
-	/// <summary>
-	/// Clicks the button, waits for that scene and for the transition to slide off.
-	/// </summary>
-	static void Go(GameFixture game, string button, string scene) {
-		Assert.True(game.Click(button), button);
-		Assert.True(game.StepUntilScene(scene, TransitionCanvas.IN_DELAY + 5), button + " -> " + scene);
-		Settle(game);
+		game.Settle();
 	}
 
 	/// <summary>
@@ -51,14 +36,14 @@ public class EndScreenTests {
 		using (GameFixture game = new GameFixture()) {
 			WinFirstLevel(game);
 			Assert.True(LevelSelectUI.Completed("level-first"));
-			Go(game, "cogButton", "Settings");
-			Go(game, "backButton", "Win");
-			Go(game, "playButton", "LevelSelect");
+			game.Go("cogButton", "Settings");
+			game.Go("backButton", "Win");
+			game.Go("playButton", "LevelSelect");
 			Reload(game, "Win");
-			Go(game, "retryButton", "Main");
+			game.Go("retryButton", "Main");
 			Assert.Equal("level-first", GameController.inst.map.data.name);
 			Reload(game, "Win");
-			Go(game, "backButton", "Title");
+			game.Go("backButton", "Title");
 			Assert.Empty(EngineHost.exceptions);
 		}
 	}
@@ -93,14 +78,14 @@ public class EndScreenTests {
 	public void FailButtonsGoWhereTheySay() {
 		using (GameFixture game = new GameFixture()) {
 			DieOnTheFlame(game);
-			Go(game, "cogButton", "Settings");
-			Go(game, "backButton", "Fail");
-			Go(game, "retryButton", "Main");
+			game.Go("cogButton", "Settings");
+			game.Go("backButton", "Fail");
+			game.Go("retryButton", "Main");
 			Assert.Equal("level-flame", GameController.inst.map.data.name);
 			Reload(game, "Fail");
-			Go(game, "levelSelectButton", "LevelSelect");
+			game.Go("levelSelectButton", "LevelSelect");
 			Reload(game, "Fail");
-			Go(game, "backButton", "Title");
+			game.Go("backButton", "Title");
 			Assert.False(LevelSelectUI.Completed("level-flame"));
 			Assert.Empty(EngineHost.exceptions);
 		}
@@ -119,10 +104,10 @@ public class EndScreenTests {
 			};
 			foreach (string[] k in keys) {
 				Reload(game, k[0]);
-				Settle(game);
+				game.Settle();
 				game.Press((KeyCode)System.Enum.Parse(typeof(KeyCode), k[1]));
 				Assert.True(game.StepUntilScene(k[2], TransitionCanvas.IN_DELAY + 5), string.Join(" ", k));
-				Settle(game);
+				game.Settle();
 			}
 			Assert.Empty(EngineHost.exceptions);
 		}
@@ -133,7 +118,7 @@ public class EndScreenTests {
 		using (GameFixture game = new GameFixture("Android")) {
 			DieOnTheFlame(game);
 			AndroidHostMain.calls.Clear();
-			Go(game, "skipButton", "Win");
+			game.Go("skipButton", "Win");
 			Assert.Contains("showRewardedVideo()", AndroidHostMain.calls);
 			Assert.True(LevelSelectUI.Completed("level-flame"));
 			Assert.Equal(1, PlayerPrefs.GetInt("level_level-break"));
@@ -160,11 +145,11 @@ public class EndScreenTests {
 			game.Step(60);
 			game.Press(KeyCode.UpArrow);
 			Assert.True(game.StepUntilScene("Congrats", 300));
-			Settle(game);
+			game.Settle();
 			AndroidHostMain.calls.Clear();
 			Assert.True(game.Click("shareButton"));
 			Assert.Contains("openSharePanel(I beat Green Ninja!  )", AndroidHostMain.calls);
-			Go(game, "backButton", "Title");
+			game.Go("backButton", "Title");
 			Assert.Empty(EngineHost.exceptions);
 		}
 	}

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
+using Xunit;
 
 /// <summary>
 /// A fresh run of the game for one test: its own PlayerPrefs file, the platform asked for, the
@@ -77,6 +78,24 @@ public sealed class GameFixture : IDisposable {
 		bool clicked = EngineHost.Click(name);
 		Step();
 		return clicked;
+	}
+
+	/// <summary>
+	/// Steps until the transition has slid off, at most 30 frames.
+	/// </summary>
+	public void Settle() {
+		for (int i = 0; i < 30 && TransitionCanvas.current != null; i++) {
+			EngineHost.Frame();
+		}
+	}
+
+	/// <summary>
+	/// Clicks the button, waits for that scene and for the transition to slide off.
+	/// </summary>
+	public void Go(string button, string scene) {
+		Assert.True(Click(button), button);
+		Assert.True(StepUntilScene(scene, TransitionCanvas.IN_DELAY + 5), button + " -> " + scene);
+		Settle();
 	}
 
 	/// <summary>

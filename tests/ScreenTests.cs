@@ -18,21 +18,6 @@ public class ScreenTests {
 		game.Step();
 	}
 
-	/// <summary>
-	/// Clicks the button, waits for that scene and for the transition to slide off.
-	/// </summary>
-	static void Go(GameFixture game, string button, string scene) {
-		Assert.True(game.Click(button), button);
-		Assert.True(game.StepUntilScene(scene, TransitionCanvas.IN_DELAY + 5), button + " -> " + scene);
-		Settle(game);
-	}
-
-	static void Settle(GameFixture game) {
-		for (int i = 0; i < 30 && TransitionCanvas.current != null; i++) {
-			game.Step();
-		}
-	}
-
 	static T Find<T>() where T : Object {
 		return Object.FindObjectsOfType<T>()[0];
 	}
@@ -51,14 +36,14 @@ public class ScreenTests {
 			ToTitle(game);
 			// A second tap during the transition queues nothing.
 			Assert.True(game.Click("playButton"));
-			Go(game, "playButton", "Main");
+			game.Go("playButton", "Main");
 			Assert.Null(TransitionCanvas.current);
 			Assert.Equal("level-first", GameController.inst.map.data.name);
 			game.Press(KeyCode.RightArrow);
 			Assert.True(game.StepUntilScene("Win", 200));
-			Settle(game);
-			Go(game, "backButton", "Title");
-			Go(game, "playButton", "LevelSelect");
+			game.Settle();
+			game.Go("backButton", "Title");
+			game.Go("playButton", "LevelSelect");
 			Assert.Empty(EngineHost.exceptions);
 		}
 	}
@@ -69,7 +54,7 @@ public class ScreenTests {
 			PlayerPrefs.SetInt("level_level-first", 3);
 			PlayerPrefs.SetInt("level_level-stack", 1);
 			ToTitle(game);
-			Go(game, "playButton", "LevelSelect");
+			game.Go("playButton", "LevelSelect");
 			LevelSelectUI ui = LevelSelectUI.inst;
 			Button done = Btn("level1"), opening = Btn("level2"), locked = Btn("level3");
 			Assert.Contains(done.image.sprite, ui.completedUp);
@@ -91,7 +76,7 @@ public class ScreenTests {
 			Assert.True(Btn("level2").interactable);
 			Assert.Equal(-1, LevelSelectUI.unlockedColumn);
 			Assert.False(game.Click("level3"));
-			Go(game, "level2", "Main");
+			game.Go("level2", "Main");
 			Assert.Equal("level-stack", GameController.inst.map.data.name);
 			Assert.Equal(1, PlayerPrefs.GetInt("last_played"));
 			Assert.Empty(EngineHost.exceptions);
@@ -103,9 +88,9 @@ public class ScreenTests {
 		using (GameFixture game = new GameFixture()) {
 			PlayerPrefs.SetInt("level_level-first", 3);
 			ToTitle(game);
-			Go(game, "playButton", "LevelSelect");
-			Go(game, "backButton", "Title");
-			Go(game, "playButton", "LevelSelect");
+			game.Go("playButton", "LevelSelect");
+			game.Go("backButton", "Title");
+			game.Go("playButton", "LevelSelect");
 			game.Press(KeyCode.Escape);
 			Assert.True(game.StepUntilScene("Title", TransitionCanvas.IN_DELAY + 5));
 			Assert.Empty(EngineHost.exceptions);
@@ -158,7 +143,7 @@ public class ScreenTests {
 			Assert.Equal("Main", game.Scene);
 
 			game.Press(KeyCode.P);
-			Go(game, "quitButton", "Title");
+			game.Go("quitButton", "Title");
 			Assert.Null(PopUp.activePopUp);
 			Assert.Empty(EngineHost.exceptions);
 		}
@@ -168,7 +153,7 @@ public class ScreenTests {
 	public void SettingsTogglesAreShownSavedAndKeptAfterARestart() {
 		using (GameFixture first = new GameFixture()) {
 			ToTitle(first);
-			Go(first, "cogButton", "Settings");
+			first.Go("cogButton", "Settings");
 			SettingsUI ui = Find<SettingsUI>();
 			Assert.Same(ui.musicOn, ui.musicButton.image.sprite);
 			Assert.True(first.Click("musicButton"));
@@ -177,7 +162,7 @@ public class ScreenTests {
 			Assert.True(SoundManager.muteSfx);
 			Assert.Same(ui.musicOff, ui.musicButton.image.sprite);
 			Assert.Same(ui.sfxOff, ui.sfxButton.image.sprite);
-			Go(first, "backButton", "Title");
+			first.Go("backButton", "Title");
 			Assert.Empty(EngineHost.exceptions);
 
 			// A new run on the same PlayerPrefs file, its statics as a new process has them.
@@ -185,7 +170,7 @@ public class ScreenTests {
 				System.Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", first.prefsPath);
 				SoundManager.muteMusic = SoundManager.muteSfx = false;
 				ToTitle(second);
-				Go(second, "cogButton", "Settings");
+				second.Go("cogButton", "Settings");
 				ui = Find<SettingsUI>();
 				Assert.True(SoundManager.muteMusic);
 				Assert.True(SoundManager.muteSfx);
@@ -223,7 +208,7 @@ public class ScreenTests {
 			Assert.Contains("showExitConfirm()", AndroidHostMain.calls);
 			Assert.Equal("Title", game.Scene);
 			// Restore asks the host, whose billing never answers.
-			Go(game, "cogButton", "Settings");
+			game.Go("cogButton", "Settings");
 			Assert.True(game.Click("restorePurchaseButton"));
 			Assert.Contains("removeAds()", AndroidHostMain.calls);
 			Assert.False(PlayerPrefs.HasKey("AdsRemoved"));
