@@ -88,7 +88,7 @@ public class ComponentTests {
 			Assert.NotNull(label.font);
 
 			GameObject plain = new GameObject("plain");
-			string output = ServiceTests.Capture(() => CheapoText.AddTo(plain, "label"));
+			string output = GameFixture.Capture(() => CheapoText.AddTo(plain, "label"));
 			Assert.Contains("is not a UnityEngine.UI object - cannot add CheapoText", output);
 			Assert.Equal(0, plain.transform.childCount);
 		}
@@ -134,7 +134,7 @@ public class ComponentTests {
 
 	[Fact]
 	public void PrintOutJoinsItsValuesInOneLogLine() {
-		string output = ServiceTests.Capture(() => Print.Out("x", 3, null, true));
+		string output = GameFixture.Capture(() => Print.Out("x", 3, null, true));
 		Assert.Equal("x, 3, , True" + System.Environment.NewLine, output);
 	}
 }

@@ -6,13 +6,6 @@ using Xunit;
 /// </summary>
 public class EndScreenTests {
 
-	static void WinFirstLevel(GameFixture game) {
-		game.PlayLevel("level-first");
-		game.Press(KeyCode.RightArrow);
-		Assert.True(game.StepUntilScene("Win", 200));
-		game.Settle();
-	}
-
 	/// <summary>
 	/// level-flame's first move right flies into the flame.
 	/// </summary>
@@ -34,7 +27,8 @@ public class EndScreenTests {
 	[Fact]
 	public void WinButtonsGoWhereTheySay() {
 		using (GameFixture game = new GameFixture()) {
-			WinFirstLevel(game);
+			game.PlayLevel("level-first");
+			game.WinFirstLevel();
 			Assert.True(LevelSelectUI.Completed("level-first"));
 			game.Go("cogButton", "Settings");
 			game.Go("backButton", "Win");
@@ -51,7 +45,8 @@ public class EndScreenTests {
 	[Fact]
 	public void WinShareAchievementsAndUnpaidRemoveAdsReachTheHostAndHoverSwapsTheBanner() {
 		using (GameFixture game = new GameFixture("Android")) {
-			WinFirstLevel(game);
+			game.PlayLevel("level-first");
+			game.WinFirstLevel();
 			AndroidHostMain.calls.Clear();
 			Assert.True(game.Click("shareButton"));
 			Assert.True(game.Click("achievementsButton"));
@@ -118,8 +113,9 @@ public class EndScreenTests {
 		using (GameFixture game = new GameFixture("Android")) {
 			DieOnTheFlame(game);
 			AndroidHostMain.calls.Clear();
-			game.Go("skipButton", "Win");
-			Assert.Contains("showRewardedVideo()", AndroidHostMain.calls);
+			string output = GameFixture.Capture(() => game.Go("skipButton", "Win"));
+			Assert.Single(AndroidHostMain.calls, "showRewardedVideo()");
+			Assert.Contains("Video watched", output);
 			Assert.True(LevelSelectUI.Completed("level-flame"));
 			Assert.Equal(1, PlayerPrefs.GetInt("level_level-break"));
 

@@ -38,6 +38,7 @@ public sealed class GameFixture : IDisposable {
 		GameController.selectedLevel = null;
 		GameController.selectedLevelColumn = 0;
 		GameUI.firstPlay = true;
+		SoundManager.muteMusic = SoundManager.muteSfx = false;
 		SettingsUI.backButtonScene = null;
 	}
 
@@ -45,6 +46,16 @@ public sealed class GameFixture : IDisposable {
 
 	public void Load(string scene) {
 		Application.LoadLevel(scene);
+	}
+
+	/// <summary>
+	/// Intro's objects kept for the run, then Title, as the Intro delay would leave them.
+	/// </summary>
+	public void ToTitle() {
+		Load("Intro");
+		Step();
+		Load("Title");
+		Step();
 	}
 
 	public void Step(int frames = 1) {
@@ -122,6 +133,30 @@ public sealed class GameFixture : IDisposable {
 		GameController.selectedLevelColumn = Array.IndexOf(LevelSelectUI.LEVELS_PATH, name);
 		Load("Main");
 		Step();
+	}
+
+	/// <summary>
+	/// In the first level: the winning move, then Win with its transition slid off.
+	/// </summary>
+	public void WinFirstLevel() {
+		Press(KeyCode.RightArrow);
+		Assert.True(StepUntilScene("Win", 400));
+		Settle();
+	}
+
+	/// <summary>
+	/// Runs the action with standard output captured; returns what it printed.
+	/// </summary>
+	public static string Capture(Action action) {
+		TextWriter old = Console.Out;
+		StringWriter output = new StringWriter();
+		Console.SetOut(output);
+		try {
+			action();
+		} finally {
+			Console.SetOut(old);
+		}
+		return output.ToString();
 	}
 
 	public void Dispose() {

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Level mechanics (issue 4): each kind at work in its level of the path, played with its moves.
+/// Level mechanics: each kind at work in its level of the path, played with its moves.
 /// </summary>
 public class MechanicsTests {
 
@@ -207,9 +207,9 @@ public class MechanicsTests {
 			Moves(game, KeyCode.RightArrow);
 			Assert.Equal(GameController.State.DEAD, Gc.state);
 			Assert.False(mine.active);
+			// Its path dots went back to the sprite pool.
+			Assert.All(mine.extraGfx, g => Assert.Contains(g.renderer, GameController.spritePool));
 			Assert.True(game.StepUntilScene("Fail", 150));
-			// Debris and path dots went back to the sprite pool before Main closed.
-			Assert.NotEmpty(GameController.spritePool);
 			Assert.True(game.Click("retryButton"));
 			Assert.True(game.StepUntilScene("Main", 60));
 			game.Step();

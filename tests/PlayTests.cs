@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Core play (issue 3): levels won by keys and swipes, the movement and stacking rules, death,
+/// Core play: levels won by keys and swipes, the movement and stacking rules, death,
 /// the join of Dir.NULL and Dir.NONE, CreateTile's null names and the achievements play counts.
 /// </summary>
 public class PlayTests {
@@ -40,7 +40,11 @@ public class PlayTests {
 	public void FirstLevelIsWonWithAnArrowKey() {
 		using (GameFixture game = new GameFixture()) {
 			game.PlayLevel("level-first");
+			// The tutorial shows on the first level until the first move.
+			Transform tutorial = Gc.gameUI.tutorialHolder;
+			Assert.Equal(1, tutorial.childCount);
 			Move(game, KeyCode.RightArrow);
+			Assert.Equal(0, tutorial.childCount);
 			Assert.Equal(GameController.State.WIN, Gc.state);
 			Assert.True(Gc.player.winner);
 			Assert.True(game.StepUntilScene("Win", 150));

@@ -1,22 +1,14 @@
+using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Title, level select, the pause pop-up, settings and the platform controls, driven through the
-/// start's scenes by object name.
+/// Title, level select, the pause pop-up, settings with its sound toggles and the platform
+/// controls, driven through the start's scenes by object name.
 /// </summary>
 public class ScreenTests {
-
-	/// <summary>
-	/// Intro's objects kept for the run, then Title, as the Intro delay would leave them.
-	/// </summary>
-	static void ToTitle(GameFixture game) {
-		game.Load("Intro");
-		game.Step();
-		game.Load("Title");
-		game.Step();
-	}
 
 	static T Find<T>() where T : Object {
 		return Object.FindObjectsOfType<T>()[0];
@@ -33,15 +25,13 @@ public class ScreenTests {
 	[Fact]
 	public void TitlePlayOpensTheFirstLevelUntilItIsCompletedThenLevelSelect() {
 		using (GameFixture game = new GameFixture()) {
-			ToTitle(game);
+			game.ToTitle();
 			// A second tap during the transition queues nothing.
 			Assert.True(game.Click("playButton"));
 			game.Go("playButton", "Main");
 			Assert.Null(TransitionCanvas.current);
 			Assert.Equal("level-first", GameController.inst.map.data.name);
-			game.Press(KeyCode.RightArrow);
-			Assert.True(game.StepUntilScene("Win", 200));
-			game.Settle();
+			game.WinFirstLevel();
 			game.Go("backButton", "Title");
 			game.Go("playButton", "LevelSelect");
 			Assert.Empty(EngineHost.exceptions);
@@ -53,7 +43,7 @@ public class ScreenTests {
 		using (GameFixture game = new GameFixture()) {
 			PlayerPrefs.SetInt("level_level-first", 3);
 			PlayerPrefs.SetInt("level_level-stack", 1);
-			ToTitle(game);
+			game.ToTitle();
 			game.Go("playButton", "LevelSelect");
 			LevelSelectUI ui = LevelSelectUI.inst;
 			Button done = Btn("level1"), opening = Btn("level2"), locked = Btn("level3");
@@ -87,7 +77,7 @@ public class ScreenTests {
 	public void LevelSelectBackButtonAndEscapeReturnToTitle() {
 		using (GameFixture game = new GameFixture()) {
 			PlayerPrefs.SetInt("level_level-first", 3);
-			ToTitle(game);
+			game.ToTitle();
 			game.Go("playButton", "LevelSelect");
 			game.Go("backButton", "Title");
 			game.Go("playButton", "LevelSelect");
@@ -150,68 +140,77 @@ public class ScreenTests {
 	}
 
 	[Fact]
-	public void SettingsTogglesAreShownSavedAndKeptAfterARestart() {
-		using (GameFixture first = new GameFixture()) {
-			ToTitle(first);
-			first.Go("cogButton", "Settings");
+	public void SettingsMutesMusicAndSoundsUntilToggledBackAfterARestartAndRestoreAsksTheHost() {
+		string prefs;
+		using (GameFixture game = new GameFixture("Android")) {
+			game.ToTitle();
+			AudioSource music = SoundManager.playing["green ninja intro"].source;
+			Assert.True(music.isPlaying && music.loop);
+			game.Go("cogButton", "Settings");
 			SettingsUI ui = Find<SettingsUI>();
+			List<string> shots = SoundManager.sfxChannel.oneShots;
+			int played = shots.Count;
 			Assert.Same(ui.musicOn, ui.musicButton.image.sprite);
-			Assert.True(first.Click("musicButton"));
-			Assert.True(first.Click("sfxButton"));
-			Assert.True(SoundManager.muteMusic);
-			Assert.True(SoundManager.muteSfx);
+			Assert.True(game.Click("musicButton"));
+			Assert.False(music.isPlaying);
+			Assert.Same(ui.musicOff, ui.musicButton.image.sprite);
+			// The button's own sound still plays; after sfxButton none does.
+			Assert.StartsWith("menu-punch", shots[played]);
+			Assert.True(game.Click("sfxButton"));
+			Assert.Equal(played + 1, shots.Count);
+			Assert.Same(ui.sfxOff, ui.sfxButton.image.sprite);
+			// Restore asks the host, whose billing never answers.
+			Assert.True(game.Click("restorePurchaseButton"));
+			Assert.Contains("removeAds()", AndroidHostMain.calls);
+			Assert.False(PlayerPrefs.HasKey("AdsRemoved"));
+			Assert.Empty(EngineHost.exceptions);
+			prefs = File.ReadAllText(game.prefsPath);
+		}
+		using (GameFixture game = new GameFixture("Android")) {
+			File.WriteAllText(game.prefsPath, prefs);
+			game.ToTitle();
+			AudioSource music = SoundManager.playing["green ninja intro"].source;
+			Assert.False(music.isPlaying);
+			game.Go("cogButton", "Settings");
+			SettingsUI ui = Find<SettingsUI>();
 			Assert.Same(ui.musicOff, ui.musicButton.image.sprite);
 			Assert.Same(ui.sfxOff, ui.sfxButton.image.sprite);
-			first.Go("backButton", "Title");
+			Assert.True(game.Click("musicButton"));
+			Assert.True(music.isPlaying);
+			Assert.Equal(SoundManager.masterVolume, music.volume);
+			Assert.Same(ui.musicOn, ui.musicButton.image.sprite);
+			Assert.Empty(SoundManager.sfxChannel.oneShots);
+			Assert.Equal(0, PlayerPrefs.GetInt("muteMusic"));
+			Assert.Equal(1, PlayerPrefs.GetInt("muteSfx"));
 			Assert.Empty(EngineHost.exceptions);
-
-			// A new run on the same PlayerPrefs file, its statics as a new process has them.
-			using (GameFixture second = new GameFixture()) {
-				System.Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", first.prefsPath);
-				SoundManager.muteMusic = SoundManager.muteSfx = false;
-				ToTitle(second);
-				second.Go("cogButton", "Settings");
-				ui = Find<SettingsUI>();
-				Assert.True(SoundManager.muteMusic);
-				Assert.True(SoundManager.muteSfx);
-				Assert.Same(ui.musicOff, ui.musicButton.image.sprite);
-				Assert.Same(ui.sfxOff, ui.sfxButton.image.sprite);
-				Assert.True(second.Click("musicButton"));
-				Assert.False(SoundManager.muteMusic);
-				Assert.Same(ui.musicOn, ui.musicButton.image.sprite);
-				Assert.Empty(EngineHost.exceptions);
-			}
 		}
 	}
 
 	[Fact]
 	public void AndroidSignInTogglesThroughTheHostAndEscapeAsksToExit() {
 		using (GameFixture game = new GameFixture("Android")) {
-			ToTitle(game);
+			game.ToTitle();
 			AchievementsButton ab = Find<AchievementsButton>();
 			Assert.Same(ab.buttonOff, ab.button.image.sprite);
 			Assert.True(game.Click("googleServicesButton"));
-			Assert.True(AndroidHostMain.signedIn);
+			Assert.Contains("leaderboardUserSignIn()", AndroidHostMain.calls);
 			Assert.Same(ab.buttonOn, ab.button.image.sprite);
-			AndroidHostMain.calls.Clear();
 			Assert.True(game.Click("achievementsButton"));
 			Assert.Contains("showAchievements()", AndroidHostMain.calls);
 
+			AndroidHostMain.calls.Clear();
 			Assert.True(game.Click("googleServicesButton"));
-			Assert.False(AndroidHostMain.signedIn);
+			Assert.Contains("googlePlayServicesSignOut()", AndroidHostMain.calls);
 			Assert.Same(ab.buttonOff, ab.button.image.sprite);
 			// Signed out, the achievements button signs in.
 			Assert.True(game.Click("achievementsButton"));
-			Assert.True(AndroidHostMain.signedIn);
+			Assert.Contains("leaderboardUserSignIn()", AndroidHostMain.calls);
+			Assert.DoesNotContain("showAchievements()", AndroidHostMain.calls);
+			Assert.Same(ab.buttonOn, ab.button.image.sprite);
 
 			game.Press(KeyCode.Escape);
 			Assert.Contains("showExitConfirm()", AndroidHostMain.calls);
 			Assert.Equal("Title", game.Scene);
-			// Restore asks the host, whose billing never answers.
-			game.Go("cogButton", "Settings");
-			Assert.True(game.Click("restorePurchaseButton"));
-			Assert.Contains("removeAds()", AndroidHostMain.calls);
-			Assert.False(PlayerPrefs.HasKey("AdsRemoved"));
 			Assert.Empty(EngineHost.exceptions);
 		}
 	}

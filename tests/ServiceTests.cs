@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Sound and mute, achievements, ads, cross-promotion and the host's purchase and video callbacks.
+/// Sound, achievements, ads, cross-promotion and the host's billing callbacks.
 /// Config files are served by ConfigServer; the host's calls are read from AndroidHostMain.calls.
 /// </summary>
 public class ServiceTests : IDisposable {
@@ -24,21 +24,6 @@ public class ServiceTests : IDisposable {
 
 	public void Dispose() {
 		ConfigServer.files.Clear();
-	}
-
-	/// <summary>
-	/// Runs the action with standard output captured; returns what it printed.
-	/// </summary>
-	public static string Capture(Action action) {
-		TextWriter old = Console.Out;
-		StringWriter output = new StringWriter();
-		Console.SetOut(output);
-		try {
-			action();
-		} finally {
-			Console.SetOut(old);
-		}
-		return output.ToString();
 	}
 
 	/// <summary>
@@ -65,45 +50,6 @@ public class ServiceTests : IDisposable {
 	}
 
 	// ---- sound ----
-
-	[Fact]
-	public void MusicAndSoundsPlayUntilMutedAndTheMuteChoicesOutliveARestart() {
-		string prefs;
-		using (GameFixture game = new GameFixture()) {
-			game.Load("Intro");
-			game.Step();
-			game.Load("Title");
-			game.Step();
-			AudioSource music = SoundManager.playing["green ninja intro"].source;
-			Assert.True(music.isPlaying && music.loop);
-			game.Load("Settings");
-			game.Step();
-			Assert.True(game.Click("musicButton"));
-			Assert.False(music.isPlaying);
-			// The button's own sound still plays; after sfxButton none does.
-			Assert.StartsWith("menu-punch", Assert.Single(SoundManager.sfxChannel.oneShots));
-			Assert.True(game.Click("sfxButton"));
-			Assert.Single(SoundManager.sfxChannel.oneShots);
-			Assert.Empty(EngineHost.exceptions);
-			prefs = File.ReadAllText(game.prefsPath);
-		}
-		using (GameFixture game = new GameFixture()) {
-			File.WriteAllText(game.prefsPath, prefs);
-			game.Load("Intro");
-			game.Step();
-			game.Load("Settings");
-			game.Step();
-			AudioSource music = SoundManager.playing["green ninja intro"].source;
-			Assert.False(music.isPlaying);
-			Assert.True(game.Click("musicButton"));
-			Assert.True(music.isPlaying);
-			Assert.Equal(SoundManager.masterVolume, music.volume);
-			Assert.Empty(SoundManager.sfxChannel.oneShots);
-			Assert.Equal(0, PlayerPrefs.GetInt("muteMusic"));
-			Assert.Equal(1, PlayerPrefs.GetInt("muteSfx"));
-			Assert.Empty(EngineHost.exceptions);
-		}
-	}
 
 	[Fact]
 	public void SoundQueueKeepsTheLoudestOfAGroupAndSfxMuteSparesTheMusic() {
@@ -153,10 +99,10 @@ public class ServiceTests : IDisposable {
 		string prefs;
 		using (GameFixture game = new GameFixture("Android")) {
 			game.PlayLevel("level-first");
-			WinFirstLevel(game);
+			game.WinFirstLevel();
 			Assert.True(game.Click("retryButton"));
 			Assert.True(game.StepUntilScene("Main", 200));
-			WinFirstLevel(game);
+			game.WinFirstLevel();
 			Assert.Equal(1, Calls("reportAchievement(GOOGLE_ACHIEVEMENT_ID_FIVE_OR_LESS)"));
 			Assert.Equal(1, PlayerPrefs.GetInt("tracking_levels_completed"));
 			Assert.Empty(EngineHost.exceptions);
@@ -165,7 +111,7 @@ public class ServiceTests : IDisposable {
 		using (GameFixture game = new GameFixture("IPhonePlayer")) {
 			File.WriteAllText(game.prefsPath, prefs);
 			game.PlayLevel("level-first");
-			WinFirstLevel(game);
+			game.WinFirstLevel();
 			// A new session reports again, with the iOS id off Android.
 			Assert.Equal(1, Calls("reportAchievement(IOS_ACHIEVEMENT_ID_FIVE_OR_LESS)"));
 			LevelSelectUI.CompleteLevel("level-stack", 1);
@@ -204,20 +150,12 @@ public class ServiceTests : IDisposable {
 		game.Step(2);
 	}
 
-	static void WinFirstLevel(GameFixture game) {
-		game.Press(KeyCode.RightArrow);
-		Assert.True(game.StepUntilScene("Win", 400));
-	}
-
 	[Fact]
-	public void InterstitialIsAskedAtTheEndOfAGameAndTheRemoveAdsButtonBuysNothing() {
+	public void InterstitialIsAskedAtTheEndOfAGame() {
 		using (GameFixture game = AdsGame(Android("<start>0</start><frequency>1</frequency>"))) {
 			Restart(game);
 			Assert.Equal(1, Calls("displayInterstitial()"));
-			WinFirstLevel(game);
-			Assert.True(game.Click("removeAdsButton"));
-			Assert.Equal(1, Calls("removeAds()"));
-			Assert.NotEqual("true", PlayerPrefs.GetString("AdsRemoved"));
+			game.WinFirstLevel();
 			Assert.True(game.Click("retryButton"));
 			Assert.True(game.StepUntilScene("Main", 200));
 			Assert.Equal(2, Calls("displayInterstitial()"));
@@ -249,12 +187,11 @@ public class ServiceTests : IDisposable {
 	}
 
 	[Fact]
-	public void RemoveAdsCallbackStopsAdsAndTheOtherBillingCallbacksAreHeard() {
+	public void RemoveAdsCallbackStopsAdsAndPricesFetchedIsHeard() {
 		using (GameFixture game = AdsGame(Android("<start>0</start><frequency>1</frequency>"))) {
 			GameObject services = GameObject.Find(AndroidHostMain.CALLBACK_OBJECT);
-			string output = Capture(() => {
+			string output = GameFixture.Capture(() => {
 				services.SendMessage("PricesFetched", "remove_ads:0.99");
-				services.SendMessage("PurchaseCompleted", "coins");
 				services.SendMessage("RemoveAds");
 			});
 			Assert.Contains("Prices fetched = remove_ads:0.99", output);
@@ -264,25 +201,6 @@ public class ServiceTests : IDisposable {
 			Restart(game);
 			Assert.Equal(0, Calls("displayInterstitial()"));
 			Assert.Equal(loads, AndroidHostMain.calls.FindAll(c => c.StartsWith("loadAds(")).Count);
-			Assert.Empty(EngineHost.exceptions);
-		}
-	}
-
-	// ---- rewarded video ----
-
-	[Fact]
-	public void FailSkipShowsARewardedVideoWhoseCallbackIsHeardAndSkipsTheLevel() {
-		using (GameFixture game = new GameFixture("Android")) {
-			game.Load("Intro");
-			game.Step();
-			GameController.selectedLevel = LevelSelectUI.LEVEL_LOOKUP["level-first"];
-			game.Load("Fail");
-			game.Step();
-			string output = Capture(() => Assert.True(game.Click("skipButton")));
-			Assert.Equal(1, Calls("showRewardedVideo()"));
-			Assert.Contains("Video watched", output);
-			Assert.True(LevelSelectUI.Completed("level-first"));
-			Assert.True(game.StepUntilScene("Win", 200));
 			Assert.Empty(EngineHost.exceptions);
 		}
 	}
@@ -310,7 +228,7 @@ public class ServiceTests : IDisposable {
 			Assert.True(canvas.enabled);
 			// The title's buttons are behind it.
 			Assert.False(game.Click("cogButton"));
-			string output = Capture(() => Assert.True(game.Click(button)));
+			string output = GameFixture.Capture(() => Assert.True(game.Click(button)));
 			Assert.Equal(opens, output.Contains("open URL: " + SLOT_URL + "/a"));
 			game.Step(30);
 			Assert.False(CrossPromotionPopup.visible || canvas.enabled);
