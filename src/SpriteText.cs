@@ -421,7 +421,7 @@ public class SpriteText: MonoBehaviour
 					remainder = lineText.Substring(whiteSpaceId, lineText.Length - whiteSpaceId);
 
 					lines.Add(line2);
-					textLines.Add(lineText);
+					textLines.Add(lineText.Substring(0, whiteSpaceId));
 					lineWidths.Add(lastWhiteSpace);
 					lineHeights.Add(lineHeight);
 					lineHeightsTotal += lineHeight;

@@ -36,6 +36,9 @@ public class ComponentTests {
 				text.lines.Select(Positions));
 			Assert.Equal("font-small-chunk-8x8_37", text.lines[2][1].sprite.name);
 			Assert.Same(insert, text.lines[3][1].sprite);
+			// A glyph that overflows after a space moves its word down, out of the line's text too.
+			text.SetText("ab cde");
+			Assert.Equal(new[] { "ab ", "cde" }, text.textLines);
 		}
 	}
 
