@@ -101,7 +101,7 @@ public class AdsManager : MonoBehaviour {
                     } else if (subNode.Name == "display") {
                         displayMode = (subNode.InnerText == "onRestart" ? AdsDisplayMode.OnRestart : AdsDisplayMode.OnEndScreen);
                         if (subNode.Attributes.GetNamedItem("delay") != null) {
-                            delayBeforeDisplayingAd = float.Parse(subNode.Attributes.GetNamedItem("delay").Value);
+                            delayBeforeDisplayingAd = float.Parse(subNode.Attributes.GetNamedItem("delay").Value, System.Globalization.CultureInfo.InvariantCulture);
                         }
                     } else if (subNode.Name == "enabled") {
                         active = subNode.InnerText == "true";

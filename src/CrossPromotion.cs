@@ -74,15 +74,15 @@ public class CrossPromotion : MonoBehaviour {
             crossPromotionNode = (XmlNode)crossPromotionNodes.Item(0);
         }
 
-        if (crossPromotionNode.Attributes.GetNamedItem("frequency") != null) {
+        if (crossPromotionNode != null && crossPromotionNode.Attributes.GetNamedItem("frequency") != null) {
             frequency = int.Parse(crossPromotionNode.Attributes.GetNamedItem("frequency").Value);
         }
 
-        if (crossPromotionNode.Attributes.GetNamedItem("start") != null) {
+        if (crossPromotionNode != null && crossPromotionNode.Attributes.GetNamedItem("start") != null) {
             startSessionThreshold = int.Parse(crossPromotionNode.Attributes.GetNamedItem("start").Value);
         }
 
-        if (crossPromotionNode.Attributes.GetNamedItem("reset") != null) {
+        if (crossPromotionNode != null && crossPromotionNode.Attributes.GetNamedItem("reset") != null) {
             resetPeriod = int.Parse(crossPromotionNode.Attributes.GetNamedItem("reset").Value);
         }
 

@@ -460,7 +460,7 @@ public class Enemy : Tile
                         TravelTile travelTile = map.travelTiles[i];
                         if(travelTile != stacker)
                         {
-                            if(travelTile.rect.Contains(new Vector2(transform.localPosition.x, transform.localPosition.y)))
+                            if(travelTile.rect.Contains(new Vector2(transform.localPosition.x + stacker.transform.localPosition.x, transform.localPosition.y + stacker.transform.localPosition.y)))
                             {
                                 stacker.RemoveFromDeathStack(stackIndex);
                                 break;

@@ -91,9 +91,7 @@ public class Node {
 			foreach (DetectCall call in calls) {
 				detectCalls.Remove(call);
 			}
-			// The entry is set to null rather than removed, so a later AddDetectCall for the same
-			// tile throws on Add.
-			detectLookup[tile] = null;
+			detectLookup.Remove(tile);
 		}
 	}
 

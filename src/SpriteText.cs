@@ -279,7 +279,7 @@ public class SpriteText: MonoBehaviour
 				// Resumes after the closing '~', or at the first non-digit when the tag is
 				// unterminated, so that character is read again as text.
 				i = j-1;
-				if(inputNumberStr != string.Empty){ // syntax is fine, now let's parse its index
+				if(c == '~' && inputNumberStr != string.Empty){ // syntax is fine, now let's parse its index
 					var inputIndex = int.Parse(inputNumberStr);
 					if(inputIndex < spriteInserts.Length){
 						insertSprite = spriteInserts[inputIndex];
@@ -293,6 +293,10 @@ public class SpriteText: MonoBehaviour
 				}
 			}
 			else if(c == '\n' || c == '\r' || c == '|'){ // new line
+				// "\r\n" is one break: the '\r' is skipped.
+				if(c == '\r' && i < textLower.Length - 1 && textLower[i + 1] == '\n'){
+					continue;
+				}
 				lines.Add(line2);
 				textLines.Add(lineText);
 				lineWidths.Add(width);
@@ -333,6 +337,7 @@ public class SpriteText: MonoBehaviour
 				{
 					go = new GameObject("char-" + c + string.Empty + i);
 					sr = go.AddComponent<SpriteRenderer>();
+					sr.enabled = this.visible;
 				}
 				go.transform.parent = transform;
 				go.transform.localScale = defaultScale; 
@@ -404,7 +409,7 @@ public class SpriteText: MonoBehaviour
 					lineHeightsTotal += lineHeight;
 
 					width = sprWidth;
-					lineHeight = lineSpacing;
+					lineHeight = Mathf.Max(lineSpacing, lastSr.sprite.rect.height);
 					lastWhiteSpace = 0;
 					whiteSpaceId = 0;
 					lastWidth = sprWidth;

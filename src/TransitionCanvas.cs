@@ -84,6 +84,9 @@ public class TransitionCanvas : MonoBehaviour
 				
 				if(current!=null)
 				{
+						// A newer request replaces the one still waiting.
+						if(next!=null)
+								Destroy(next.gameObject);
 						next=tc;
 				}
 				else
@@ -206,9 +209,9 @@ public class TransitionCanvas : MonoBehaviour
 										switch(type)
 										{
 												case Type.SCENE:
-														// Closes once the loaded level's name matches the
-														// target scene.
-														if(Application.loadedLevelName==scene)
+														// Closes once the load is done and the loaded
+														// level's name matches the target scene.
+														if(asyncOp.isDone && Application.loadedLevelName==scene)
 														{
 																Close();
 														}											

@@ -133,7 +133,7 @@ public class VectorLine:VectorDrawing{
 			for(int i = 0; i < amount; i++) {
 				var right = (new Vector3(p[i+1].y, p[i].x, p[i].z) - new Vector3(p[i].y, p[i+1].x, p[i].z)).normalized * width;
 				var a = new Vector3(p[i].x, p[i].y, p[i].z);
-				var b = new Vector3(p[i+1].x, p[i+1].y, p[i].z);
+				var b = new Vector3(p[i+1].x, p[i+1].y, p[i+1].z);
 				
 				GL.Vertex(a - right);
 				GL.Vertex(a + right);

@@ -49,11 +49,13 @@ public class ComponentTests {
 			text.rect = new Rect(0, 0, 100, 16);
 			text.SetText("hello");
 			text.SetVisible(false);
+			// Hidden text stays hidden when it grows past the glyphs it has.
+			text.SetText("hello you");
 			Assert.All(text.GetComponentsInChildren<SpriteRenderer>(), g => Assert.False(g.enabled));
 			text.SetVisible(true);
 			// A shorter text reuses two of the glyphs and leaves the rest hidden in the pool.
 			text.SetText("hi");
-			Assert.Equal(5, text.GetComponentsInChildren<SpriteRenderer>(true).Length);
+			Assert.Equal(8, text.GetComponentsInChildren<SpriteRenderer>(true).Length);
 			Assert.Equal(2, text.GetComponentsInChildren<SpriteRenderer>(true).Count(g => g.enabled));
 			Assert.Equal("-4,0 4,0", Positions(text.lines[0]));
 			text.DestroySprites();

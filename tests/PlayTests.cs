@@ -120,6 +120,10 @@ public class PlayTests {
 			Assert.Equal(GameController.State.WIN, gc.state);
 			Assert.Equal(2, PlayerPrefs.GetInt("tracking_dead_ninjas"));
 			Assert.True(game.StepUntilScene("Win", 150));
+			// RPT. in the bottom row, with no walls: the rock in the corner, far behind the flight,
+			// does not knock the carried target off.
+			PlayXml(game, 4, 2, "-:8", "-:4,Rock,Player++,Target,-");
+			Assert.Contains("targets smashed: 1, left: 0", GameFixture.Capture(() => Move(game, KeyCode.RightArrow)));
 			Assert.Empty(EngineHost.exceptions);
 		}
 	}
