@@ -38,7 +38,7 @@ public class Enemy : Tile
     {
         node = map.nodes[x, y];
         // Targets later move in front of other enemies through a larger negative z.
-        zPref = -0.0008333333f;
+        zPref = Map.SPIKES_Z;
         switch (id)
         {
             case ID.THROW_SPIKES:
@@ -81,7 +81,7 @@ public class Enemy : Tile
                     MountTarget(dir);
                     TestShort();
                 }
-                zPref = -0.0016666666f;
+                zPref = Map.TARGET_Z;
                 break;
         }
         state = State.IDLE;
@@ -288,7 +288,7 @@ public class Enemy : Tile
                                 }
                                 travelTile.targetsHit++;
                                 travelTile.travelLog |= TravelTile.TravelLog.HIT_TARGET;
-                                Tile.gc.SetStutter(3);
+                                Tile.gc.SetStutter(GameController.STUTTER_DELAY);
                                 // A target handles only one piece per frame. Its state has already
                                 // changed, so later pieces don't hit it again.
                                 break;
@@ -493,7 +493,7 @@ public class Enemy : Tile
                                         enemy.SetDebris(true);
                                     }
                                     stacker.targetsHit++;
-                                    Tile.gc.SetStutter(3);
+                                    Tile.gc.SetStutter(GameController.STUTTER_DELAY);
                                 }
                                 else
                                 {
@@ -750,9 +750,9 @@ public class Enemy : Tile
             if (deathVocalCount <= 0)
             {
                 SoundManager.QueueSound("ninja-die" + Rng.GetInt1(5));
-                // The next death vocal comes after 3 + GetInt1(3) more kills, so every kill
-                // doesn't shout.
-                deathVocalCount = 3 + Rng.GetInt1(3);
+                // The next death vocal comes after DEATH_VOCAL_DELAY + GetInt1(3) more kills, so
+                // every kill doesn't shout.
+                deathVocalCount = DEATH_VOCAL_DELAY + Rng.GetInt1(3);
             }
             if (skipStack)
             {
@@ -1101,7 +1101,7 @@ public class Enemy : Tile
             // in front. Note that only y is scaled before the subtraction here, unlike the graphic
             // code.
             float z = map.height - pathPoints[i].y * THROW_SPIKES_SPEED;
-            pathPoints[i] = new Vector3(pathPoints[i].x * THROW_SPIKES_SPEED, z, z * 0.00041666665f);
+            pathPoints[i] = new Vector3(pathPoints[i].x * THROW_SPIKES_SPEED, z, z * Map.Y_Z);
         }
         // Looping paths with more than two points: an open path is mirrored back over its interior
         // points so the piece walks there and back, e.g. A,B,C,D becomes A,B,C,D,C,B and then

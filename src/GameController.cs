@@ -25,7 +25,7 @@ public class GameController : MonoBehaviour {
   public const string GAME_URL = "";
   public const int MOVE_FRAMES = 3;
   public const float SCALE = 24;
-  public const float INV_SCALE = 1f/24f;
+  public const float INV_SCALE = 1f/SCALE;
   public const int DEATH_DELAY = 60;
   public const int DEATH_DEBRIS_DELAY = 28;
   public const int WIN_DELAY = 45;
@@ -86,7 +86,7 @@ public class GameController : MonoBehaviour {
   public static Stack<SpriteRenderer> spritePool = new Stack<SpriteRenderer>();
 
 
-  public static Vector2 DEFAULT_SIZE = new Vector2(480, 320);
+  public static Vector2 DEFAULT_SIZE = new Vector2(CameraControl.WIDTH, CameraControl.HEIGHT);
 
   /// <summary>
   /// Every class given the controller through a static gc field must be pointed here; OnDestroy
@@ -430,7 +430,7 @@ public class GameController : MonoBehaviour {
 
       case State.STUTTER:
 
-        // Post-decrement here too: SetStutter(3) holds STUTTER for four frames before prevState is
+        // Post-decrement here too: STUTTER_DELAY 3 holds STUTTER for four frames before prevState is
         // restored.
         if (stutterCount-- == 0) {
           state = prevState;
@@ -697,7 +697,7 @@ public class GameController : MonoBehaviour {
   /// Only the first call stores prevState, so stacked stutters return to the state from before
   /// STUTTER, not to STUTTER.
   /// </summary>
-  public void SetStutter(int delay = 3) {
+  public void SetStutter(int delay = STUTTER_DELAY) {
     stutterCount = delay;
     if (state != State.STUTTER) {
       prevState = state;

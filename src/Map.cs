@@ -274,7 +274,7 @@ public class Map {
 		GameObject grndFab = GameObject.Instantiate(Lib.inst.groundPrefab) as GameObject;
 		// The ground is at least camera width and otherwise 24 units per column, for example 40
 		// columns give 960.
-		float grndW = Mathf.Max(CameraControl.WIDTH, width * 24);
+		float grndW = Mathf.Max(CameraControl.WIDTH, width * GameController.SCALE);
 		float grndH = CameraControl.HEIGHT;
 		grndFab.transform.localScale = new Vector3(grndW, grndH, 1);
 		grndFab.transform.parent = gc.anchor.transform;
@@ -513,20 +513,20 @@ public class Map {
 		while (next != null && (next.blocked & Tile.FLIP_DIR[dir]) == 0) {
 			switch (dir) {
 			case Tile.Dir.UP:
-				rect.height += 24;
+				rect.height += GameController.SCALE;
 				break;
 			case Tile.Dir.RIGHT:
-				rect.width += 24;
+				rect.width += GameController.SCALE;
 				break;
 			case Tile.Dir.DOWN:
 				// World y rises as tile y falls, so a downward run lowers the origin while the
 				// height grows.
-				rect.y -= 24;
-				rect.height += 24;
+				rect.y -= GameController.SCALE;
+				rect.height += GameController.SCALE;
 				break;
 			case Tile.Dir.LEFT:
-				rect.x -= 24;
-				rect.width += 24;
+				rect.x -= GameController.SCALE;
+				rect.width += GameController.SCALE;
 				break;
 			}
 			next = next.nextTo[Tile.DIR_NUM[dir]];
@@ -551,18 +551,18 @@ public class Map {
 		                        || (next.traveller != null && next.traveller.flyDir != Tile.Dir.NONE && ignoreTravellers))) {
 			switch (dir) {
 			case Tile.Dir.UP:
-				rect.height += 24;
+				rect.height += GameController.SCALE;
 				break;
 			case Tile.Dir.RIGHT:
-				rect.width += 24;
+				rect.width += GameController.SCALE;
 				break;
 			case Tile.Dir.DOWN:
-				rect.y -= 24;
-				rect.height += 24;
+				rect.y -= GameController.SCALE;
+				rect.height += GameController.SCALE;
 				break;
 			case Tile.Dir.LEFT:
-				rect.x -= 24;
-				rect.width += 24;
+				rect.x -= GameController.SCALE;
+				rect.width += GameController.SCALE;
 				break;
 			}
 			next = next.nextTo[Tile.DIR_NUM[dir]];
@@ -583,18 +583,18 @@ public class Map {
 		while (next != null) {
 			switch (dir) {
 			case Tile.Dir.UP:
-				rect.height += 24;
+				rect.height += GameController.SCALE;
 				break;
 			case Tile.Dir.RIGHT:
-				rect.width += 24;
+				rect.width += GameController.SCALE;
 				break;
 			case Tile.Dir.DOWN:
-				rect.y -= 24;
-				rect.height += 24;
+				rect.y -= GameController.SCALE;
+				rect.height += GameController.SCALE;
 				break;
 			case Tile.Dir.LEFT:
-				rect.x -= 24;
-				rect.width += 24;
+				rect.x -= GameController.SCALE;
+				rect.width += GameController.SCALE;
 				break;
 			}
 			next = next.nextTo[Tile.DIR_NUM[dir]];

@@ -46,8 +46,8 @@ public class Node {
 	public Vector3 Position(float zPref = 0) {
 		// Tile y counts downward and world y upward, so row 0 lands at the top; depth follows y so
 		// lower rows draw in front.
-		float y = (gc.map.height - 0.5f - this.y) * 24;
-		return new Vector3((x + 0.5f) * 24, y, y * Map.Y_Z + zPref) + Tile.PIX_FIX;
+		float y = (gc.map.height - 0.5f - this.y) * GameController.SCALE;
+		return new Vector3((x + 0.5f) * GameController.SCALE, y, y * Map.Y_Z + zPref) + Tile.PIX_FIX;
 	}
 
 	public Node GetNeighbour(Tile.Dir dir) {
