@@ -767,7 +767,7 @@ public class Enemy : Tile
         // Reparented to the fx anchor so debris no longer follows the carrier or the map.
         transform.parent = Tile.gc.fxAnchor.transform;
         float speed = 9;
-        Vector3 pos;
+        Vector3 move;
         // Launch velocity is thrown roughly away from the carrier's travel direction, within a
         // spread of speed units.
         if (stacker != null)
@@ -775,30 +775,30 @@ public class Enemy : Tile
             switch (stacker.flyDir)
             {
                 case Dir.UP:
-                    pos = new Vector3((-speed * 0.5f) + Rng.GetFloat(speed), Rng.GetFloat(-speed * 0.5f));
+                    move = new Vector3((-speed * 0.5f) + Rng.GetFloat(speed), Rng.GetFloat(-speed * 0.5f));
                     break;
                 case Dir.RIGHT:
-                    pos = new Vector3((-speed * 0.5f) + Rng.GetFloat(-speed), (speed * 0.5f) + Rng.GetFloat(speed));
+                    move = new Vector3((-speed * 0.5f) + Rng.GetFloat(-speed), (speed * 0.5f) + Rng.GetFloat(speed));
                     break;
                 case Dir.DOWN:
-                    pos = new Vector3((-speed * 0.5f) + Rng.GetFloat(speed), speed + Rng.GetFloat(speed));
+                    move = new Vector3((-speed * 0.5f) + Rng.GetFloat(speed), speed + Rng.GetFloat(speed));
                     break;
                 case Dir.LEFT:
-                    pos = new Vector3((speed * 0.5f) + Rng.GetFloat(speed), (speed * 0.5f) + Rng.GetFloat(speed));
+                    move = new Vector3((speed * 0.5f) + Rng.GetFloat(speed), (speed * 0.5f) + Rng.GetFloat(speed));
                     break;
                 default:
-                    pos = new Vector3((-speed * 0.5f) + Rng.GetFloat(speed), (speed * 0.5f) + Rng.GetFloat(speed));
+                    move = new Vector3((-speed * 0.5f) + Rng.GetFloat(speed), (speed * 0.5f) + Rng.GetFloat(speed));
                     break;
             }
         }
         else
         {
-            pos = new Vector3((-speed * 0.5f) + Rng.GetFloat(speed), (speed * 0.5f) + Rng.GetFloat(speed));
+            move = new Vector3((-speed * 0.5f) + Rng.GetFloat(speed), (speed * 0.5f) + Rng.GetFloat(speed));
         }
         animator.SetInteger("dead", Rng.GetInt1(4));
         renderer.sortingLayerName = "fx";
         Tile.gc.CreatePrefabAt(Lib.inst.targetWallFxPrefab, transform.localPosition);
-        gfx = new GravityGfx(renderer, transform.localPosition, pos, DAMPING, GRAVITY);
+        gfx = new GravityGfx(renderer, transform.localPosition, move, DAMPING, GRAVITY);
         state = State.DEBRIS;
     }
     public void PathMove(float interval)
@@ -806,14 +806,14 @@ public class Enemy : Tile
         // Step per frame is one segment divided by the frame count, e.g. a 24-unit segment over 12
         // frames moves 2 units a frame. Rounding may accumulate, since the position is never
         // snapped to the point.
-        Vector3 dest = (pathPoints[(pathIndex + 1) % pathPoints.Count] - pathPoints[pathIndex]) / interval;
-        transform.localPosition += dest;
+        Vector3 step = (pathPoints[(pathIndex + 1) % pathPoints.Count] - pathPoints[pathIndex]) / interval;
+        transform.localPosition += step;
         UpdateRect();
     }
     public void DestMove(float interval, bool rectUpdate = true)
     {
-        Vector3 dest = (this.dest - start) / interval;
-        transform.localPosition += dest;
+        Vector3 step = (dest - start) / interval;
+        transform.localPosition += step;
         if (rectUpdate)
         {
             UpdateRect();
@@ -858,7 +858,7 @@ public class Enemy : Tile
             }
             // Snaps the blade back half a tile from the node it hit, so the impact effect sits on
             // the wall face.
-            transform.localPosition = Vector3AtTile(x, y, zPref) + (DIR_TO_STEP[FLIP_DIR[dir]] * THROW_SPIKES_SPEED * 0.5f);
+            transform.localPosition = Vector3AtTile(x, y, zPref) + (DIR_TO_STEP[FLIP_DIR[dir]] * GameController.SCALE * 0.5f);
             thrown = false;
             ThrowDestroy();
         }
@@ -1062,7 +1062,7 @@ public class Enemy : Tile
             }
             // Sprites are placed in grid units flipped against map height, scaled to local units
             // and nudged by adjustPos to the tile centre.
-            checkPos = new Vector3(pos2.x, map.height - pos2.y) * THROW_SPIKES_SPEED + adjustPos;
+            checkPos = new Vector3(pos2.x, map.height - pos2.y) * GameController.SCALE + adjustPos;
             extraGfx.Add(new Gfx(Tile.gc.CreateSpriteObj(dot, checkPos, "paths", "path")));
             // Segments longer than one tile are filled with straight pieces, one for each tile
             // strictly between the two points. The last point reuses the previous pos3, giving a
@@ -1081,7 +1081,7 @@ public class Enemy : Tile
                 while(dist > 1)
                 {
                     pos2 = Vector3.MoveTowards(pos2, pos3, 1);
-                    checkPos = new Vector3(pos2.x, map.height - pos2.y) * THROW_SPIKES_SPEED + adjustPos;
+                    checkPos = new Vector3(pos2.x, map.height - pos2.y) * GameController.SCALE + adjustPos;
                     extraGfx.Add(new Gfx(Tile.gc.CreateSpriteObj(dot, checkPos, "paths", "path")));
                     dist--;
                 }
@@ -1100,8 +1100,8 @@ public class Enemy : Tile
             // map height. The same value feeds z at a small factor, so pieces lower on screen sort
             // in front. Note that only y is scaled before the subtraction here, unlike the graphic
             // code.
-            float z = map.height - pathPoints[i].y * THROW_SPIKES_SPEED;
-            pathPoints[i] = new Vector3(pathPoints[i].x * THROW_SPIKES_SPEED, z, z * Map.Y_Z);
+            float z = map.height - pathPoints[i].y * GameController.SCALE;
+            pathPoints[i] = new Vector3(pathPoints[i].x * GameController.SCALE, z, z * Map.Y_Z);
         }
         // Looping paths with more than two points: an open path is mirrored back over its interior
         // points so the piece walks there and back, e.g. A,B,C,D becomes A,B,C,D,C,B and then

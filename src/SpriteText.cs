@@ -238,7 +238,7 @@ public class SpriteText: MonoBehaviour
 		lineHeights = new List<float>();
 		textLines = new List<string>();
 		lineHeightsTotal = 0;
-		List<SpriteRenderer> line2 = new List<SpriteRenderer>();
+		List<SpriteRenderer> currentLine = new List<SpriteRenderer>();
 		List<SpriteRenderer> spliced = new List<SpriteRenderer>();
 		List<SpriteRenderer> inserts = new List<SpriteRenderer>();
 		string lineText = string.Empty;
@@ -297,7 +297,7 @@ public class SpriteText: MonoBehaviour
 				if(c == '\r' && i < textLower.Length - 1 && textLower[i + 1] == '\n'){
 					continue;
 				}
-				lines.Add(line2);
+				lines.Add(currentLine);
 				textLines.Add(lineText);
 				lineWidths.Add(width);
 				lineHeights.Add(lineHeight);
@@ -307,7 +307,7 @@ public class SpriteText: MonoBehaviour
 				whiteSpaceId = 0;
 				lastWidth = 0;
 				lineHeight = lineSpacing;
-				line2 = new List<SpriteRenderer>();
+				currentLine = new List<SpriteRenderer>();
 				lineText = string.Empty;
 				continue;
 			}
@@ -357,7 +357,7 @@ public class SpriteText: MonoBehaviour
 				}
 				insertSprite = null;
 				// Tracking goes only between two adjacent glyphs, never next to a space.
-				if(line2.Count > 0 && (bool)line2[line2.Count - 1]){ // means last item was not whitespace = not the best way to check for last item
+				if(currentLine.Count > 0 && (bool)currentLine[currentLine.Count - 1]){ // means last item was not whitespace = not the best way to check for last item
 					width += tracking;
 					lastWidth += tracking;
 				}
@@ -365,44 +365,44 @@ public class SpriteText: MonoBehaviour
 				var sprWidth = spr.rect.width;
 				lastWidth += sprWidth; // kinda confusing le the naming
 				width += sprWidth; // cuz i set the width.. hnnnnnnggghh...
-				line2.Add(sr);
+				currentLine.Add(sr);
 				lineText += c;
 			}
 			else // whitespace, must be whitespace, right?
 			{					
 				// lastWhiteSpace keeps the line width up to the last glyph before a gap; a wrap at
 				// that gap uses it as the finished line's width, which leaves out trailing spaces.
-				if(line2.Count > 0)
+				if(currentLine.Count > 0)
 				{
-					if((bool)line2[line2.Count - 1])
+					if((bool)currentLine[currentLine.Count - 1])
 					{
 						lastWhiteSpace = width; // non-whitespace, remember incase needed to wrap
 					}
 				}
 				
 				width += whitespaceLength;
-				line2.Add(null);
+				currentLine.Add(null);
 
 				lineText += " ";
 				
 				// Index just after the space, which is where the wrapped tail starts.
-				whiteSpaceId = line2.Count;
+				whiteSpaceId = currentLine.Count;
 				lastWidth = 0;		
 			}
 			
 			if (width > this.width - border*2 && wordWrap) { // if it goes OUT OF BOUNDS, NOOOOO!!1 SCARY
 				// With no space on the line the last glyph alone moves down. A glyph wider than
 				// the box still starts a line of its own.
-				if (whiteSpaceId == 0 && line2[line2.Count - 1] != null) { // if no whitespace found anywhere, do a clean character wrap.
-					var lastSr = line2[line2.Count - 1]; // last SpriteRenderer
+				if (whiteSpaceId == 0 && currentLine[currentLine.Count - 1] != null) { // if no whitespace found anywhere, do a clean character wrap.
+					var lastSr = currentLine[currentLine.Count - 1]; // last SpriteRenderer
 					var sprWidth = lastSr.sprite.rect.width;
 					width -= tracking + sprWidth;
-					line2.Remove(lastSr);
+					currentLine.Remove(lastSr);
 
 					var lastChar = lineText[lineText.Length-1];
 					lineText = lineText.Substring(0, lineText.Length - 1);
 
-					lines.Add(line2);
+					lines.Add(currentLine);
 					textLines.Add(lineText);
 					lineWidths.Add(width);
 					lineHeights.Add(lineHeight);
@@ -414,18 +414,18 @@ public class SpriteText: MonoBehaviour
 					whiteSpaceId = 0;
 					lastWidth = sprWidth;
 
-					line2 = new List<SpriteRenderer>();
-					line2.Add(lastSr);
+					currentLine = new List<SpriteRenderer>();
+					currentLine.Add(lastSr);
 
 					lineText = string.Empty + lastChar;
 				} else { // otherwise, gracefully (in the name of beauty) wrap
-					// lineText has one char per line2 entry, so the same index cuts both. Example:
+					// lineText has one char per currentLine entry, so the same index cuts both. Example:
 					// "ab cd" overflowing at 'd' gives whiteSpaceId 3, leaving "ab " and moving
 					// "cd".
-					spliced = line2.Splice(whiteSpaceId, line2.Count - whiteSpaceId);
+					spliced = currentLine.Splice(whiteSpaceId, currentLine.Count - whiteSpaceId);
 					remainder = lineText.Substring(whiteSpaceId, lineText.Length - whiteSpaceId);
 
-					lines.Add(line2);
+					lines.Add(currentLine);
 					textLines.Add(lineText.Substring(0, whiteSpaceId));
 					lineWidths.Add(lastWhiteSpace);
 					lineHeights.Add(lineHeight);
@@ -433,7 +433,7 @@ public class SpriteText: MonoBehaviour
 					
 					lastWhiteSpace = 0;
 					whiteSpaceId = 0;
-					line2 = spliced;
+					currentLine = spliced;
 					lineText = remainder;
 					// lastWidth holds the glyph widths plus tracking since the last space, so it
 					// is the width of the moved tail.
@@ -444,7 +444,7 @@ public class SpriteText: MonoBehaviour
 		
 		// The last line is always added, even when empty, so an empty text still takes one
 		// lineSpacing of height.
-		lines.Add(line2);
+		lines.Add(currentLine);
 		textLines.Add(lineText);
 		lineWidths.Add(width);
 		lineHeights.Add(lineHeight);

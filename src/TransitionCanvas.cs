@@ -176,13 +176,13 @@ public class TransitionCanvas : MonoBehaviour
 																string screenName = scene;
 																if ( scene == "Main")
 																{
-																		// Levels are grouped in tens, reusing OUT_DELAY's
-																		// 10. Level 23 gives "Start Level: 20-29". Level 5
-																		// gives "1-9". The end is capped at levelCount.
-																		int levelGroupSize = OUT_DELAY;
-																		int adPeriod = LevelSelectUI.LEVEL_NUM_LOOKUP[GameController.selectedLevel.name] / levelGroupSize;
-																		int startingLevelNum = adPeriod< 1 ? 1 : adPeriod*levelGroupSize;
-																		int endingLevelNum = Mathf.Min((adPeriod+1) * levelGroupSize -1, LevelSelectUI.levelCount);
+																		// Levels are grouped in tens. Level 23 gives
+																		// "Start Level: 20-29". Level 5 gives "1-9". The
+																		// end is capped at levelCount.
+																		int levelGroupSize = 10;
+																		int levelGroup = LevelSelectUI.LEVEL_NUM_LOOKUP[GameController.selectedLevel.name] / levelGroupSize;
+																		int startingLevelNum = levelGroup< 1 ? 1 : levelGroup*levelGroupSize;
+																		int endingLevelNum = Mathf.Min((levelGroup+1) * levelGroupSize -1, LevelSelectUI.levelCount);
 																		screenName = "Start Level: " + startingLevelNum + "-" + endingLevelNum;
 																}
 																GameServices.TrackScreenView(screenName);
