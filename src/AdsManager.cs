@@ -82,7 +82,7 @@ public class AdsManager : MonoBehaviour {
         XmlNodeList adsNodes = xmlDoc.GetElementsByTagName("ads");
         XmlNode adsNode = null;
         if (adsNodes.Count > 0) {
-            adsNode = (XmlNode)adsNodes.Item(0);
+            adsNode = adsNodes.Item(0);
         }
 
         bool useAppleAds = false;

@@ -16,7 +16,7 @@ public class CheapoText
         // Only targets under a UI canvas have a RectTransform; others are skipped with a log
         // message.
         if(t == null) {
-            Debug.Log("" + target + " is not a UnityEngine.UI object - cannot add CheapoText");
+            Debug.Log(target + " is not a UnityEngine.UI object - cannot add CheapoText");
             return;
         }
         

@@ -71,7 +71,7 @@ public class CrossPromotion : MonoBehaviour {
         XmlNode crossPromotionNode = null;
 
         if (crossPromotionNodes.Count > 0) {
-            crossPromotionNode = (XmlNode)crossPromotionNodes.Item(0);
+            crossPromotionNode = crossPromotionNodes.Item(0);
         }
 
         if (crossPromotionNode != null && crossPromotionNode.Attributes.GetNamedItem("frequency") != null) {
@@ -115,7 +115,7 @@ public class CrossPromotion : MonoBehaviour {
         int lastSessionTime = PlayerPrefs.GetInt("crossPromotionLastSessionTime", 0);
         DateTime epochStart = new System.DateTime(1970, 1, 1, 8, 0, 0, System.DateTimeKind.Utc);
         int currentEpochTime = (int)(System.DateTime.UtcNow - epochStart).TotalSeconds;
-        int sessionDelta = (int)(currentEpochTime - lastSessionTime);
+        int sessionDelta = currentEpochTime - lastSessionTime;
 
         if (frequency > 0 &&
             ((currentSession - startSessionThreshold) % frequency == 0) &&

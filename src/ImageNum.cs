@@ -38,7 +38,7 @@ public class ImageNum : MonoBehaviour {
 	
 	public int CurrentDigits() {
 		// Counts characters of the value, so a negative number includes its minus sign.
-		return (string.Empty + value).Length;
+		return value.ToString().Length;
 	}
 	
 	// Adds individual number images to the holder
@@ -54,10 +54,9 @@ public class ImageNum : MonoBehaviour {
 		
 		numbers = new Image[digits];
 		GameObject numGo;
-		Transform tParent = transform;
 		for (int i=0; i<digits; i++) {
 			numGo = new GameObject("digit");
-			numGo.transform.parent = tParent;
+			numGo.transform.parent = transform;
 			numbers[i] = numGo.AddComponent<Image>();
 		}			
 	}
@@ -73,7 +72,7 @@ public class ImageNum : MonoBehaviour {
 		}
 		
 		this.value = value;
-		string num = string.Empty + value;
+		string num = value.ToString();
 		// Left-pads with zeros, e.g. value 7 with digits 2 gives "07". A value with more
 		// characters than digits overruns the numbers array.
 		while (num.Length < digits) {

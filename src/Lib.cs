@@ -113,7 +113,7 @@ public class Lib : MonoBehaviour {
 		// Scenes that do not loop name the scene that follows them. For example, winUp plays once
 		// and then hands over to winLoopUp, and landUp settles into holdUp. Every such name must
 		// also be a key in this table.
-		var _playerScenes = new Dictionary<string, AnimScene>() {
+		inst.playerScenes = new Dictionary<string, AnimScene>() {
 			{"holdUp", new AnimScene(inst.holdUp, true, null, null, "hold")},
 			{"holdRight", new AnimScene(inst.holdRight, true, null, null, "hold")},
 			{"holdDown", new AnimScene(inst.holdDown, true, null, null, "hold")},
@@ -170,9 +170,6 @@ public class Lib : MonoBehaviour {
 			{"scootchLeftDown", new AnimScene(inst.scootchRightDown, false, scootchUpLeft, "holdLeft", "scootch")},
 			{"flail", new AnimScene(inst.flail, true, null, null, "")}
 		};
-		// The table is published before the aliases are added, so the aliases below go into this
-		// same dictionary.
-		inst.playerScenes = _playerScenes;
 
 		// Each two-direction charge key points at the same AnimScene object as its
 		// single-direction scene, so a change made through one key shows through the other.

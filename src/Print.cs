@@ -11,7 +11,7 @@ public static class Print {
       if (i > 0) {
         str += ", ";
       }
-      str += string.Empty + values[i];
+      str += values[i];
     }
     Debug.Log(str);
   }

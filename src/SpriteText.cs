@@ -192,7 +192,7 @@ public class SpriteText: MonoBehaviour
 		spritePool = null;
 		spritePoolAnchor = null;
 		
-		System.Collections.Generic.List<GameObject> tobedestroyed= new System.Collections.Generic.List<GameObject>();
+		List<GameObject> tobedestroyed= new List<GameObject>();
 		foreach (Transform child in transform)
 		{
 			tobedestroyed.Add(child.gameObject);
@@ -331,11 +331,11 @@ public class SpriteText: MonoBehaviour
 					sr = spritePool.Pop();
 					go = sr.gameObject;
 					sr.enabled = this.visible;
-					go.name = ("char-" + c + string.Empty + i);
+					go.name = ("char-" + c + i);
 				}
 				else
 				{
-					go = new GameObject("char-" + c + string.Empty + i);
+					go = new GameObject("char-" + c + i);
 					sr = go.AddComponent<SpriteRenderer>();
 					sr.enabled = this.visible;
 				}
@@ -417,7 +417,7 @@ public class SpriteText: MonoBehaviour
 					currentLine = new List<SpriteRenderer>();
 					currentLine.Add(lastSr);
 
-					lineText = string.Empty + lastChar;
+					lineText = lastChar.ToString();
 				} else { // otherwise, gracefully (in the name of beauty) wrap
 					// lineText has one char per currentLine entry, so the same index cuts both. Example:
 					// "ab cd" overflowing at 'd' gives whiteSpaceId 3, leaving "ab " and moving

@@ -22,7 +22,7 @@ public class VectorLayer : MonoBehaviour
 		permanentJobs = new List<VectorDrawing>();
 		obj = new GameObject("Debug");
 		// z of -9 puts the carrier object in front of the usual scene depth.
-		obj.transform.position = new Vector3(0, -0, -9);
+		obj.transform.position = new Vector3(0, 0, -9);
 		render = obj.AddComponent<MeshRenderer> ();
 		mat = new Material(Shader.Find("Sprites/Default"));
 		render.material = mat;
@@ -132,8 +132,8 @@ public class VectorLine:VectorDrawing{
 			
 			for(int i = 0; i < amount; i++) {
 				var right = (new Vector3(p[i+1].y, p[i].x, p[i].z) - new Vector3(p[i].y, p[i+1].x, p[i].z)).normalized * width;
-				var a = new Vector3(p[i].x, p[i].y, p[i].z);
-				var b = new Vector3(p[i+1].x, p[i+1].y, p[i+1].z);
+				var a = p[i];
+				var b = p[i+1];
 				
 				GL.Vertex(a - right);
 				GL.Vertex(a + right);
